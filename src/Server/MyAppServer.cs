@@ -1,0 +1,25 @@
+using Common;
+using Common.PacketImp;
+using ZalvaTec.Client;
+using ZalvaTec.Manager;
+using ZalvaTec.Models;
+using ZalvaTec.Server.Filter;
+using ZalvaTec.Server.Packet;
+using log4net;
+using SuperSocket.SocketBase;
+using SuperSocket.SocketBase.Protocol;
+using static Common.GlobalEnum;
+
+namespace ZalvaTec.Server
+{
+    /// <summary>
+    /// Socket server whose sessions receive binary requests framed by ServerReceiveFilter.
+    /// </summary>
+    class MyAppServer : AppServer<MyAppSession, BinaryRequestInfo>
+    {
+        public MyAppServer()
+            : base(new DefaultReceiveFilterFactory<ServerReceiveFilter, BinaryRequestInfo>())
+        {
+        }
+    }
+}

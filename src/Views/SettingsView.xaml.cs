@@ -1,0 +1,22 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Interop;
+using ZalvaTec.ViewModels;
+
+namespace ZalvaTec.Views
+{
+    /// <summary>
+    /// SettingsView.xaml 的交互
+    /// </summary>
+    public partial class SettingsView : Window
+    {
+        public SettingsView()
+        {
+            // The setting view model becomes DataContext before the XAML is built, so its bindings
+            // attach on load.
+            var viewModel = new SettingViewModel();
+            this.DataContext = viewModel;
+            InitializeComponent();
+        }
+    }
+}
