@@ -169,7 +169,7 @@ namespace ZalvaTec.Manager
                 }
 
                 //判断软件是否已激活
-                if (ActiveManager.Instance.ActiveState == ActiveManager.ActiveStateType.None)
+                if (ActiveManager.Instance.ActiveState == ActiveManager.ActiveStateType.NotActive)
                 {
                     string errMsg = "执行失败：请先激活软件";
                     DebugManager.Instance.ErrorOutput(errMsg);
@@ -1556,7 +1556,7 @@ namespace ZalvaTec.Manager
             }
 
             //执行时检查是否未激活
-            if (ActiveManager.Instance.ActiveState == ActiveManager.ActiveStateType.None)
+            if (ActiveManager.Instance.ActiveState == ActiveManager.ActiveStateType.NotActive)
             {
                 DebugManager.Instance.ErrorOutput("执行失败：请先激活软件");
                 // The same whole-system stop applies when activation is missing at step time, for

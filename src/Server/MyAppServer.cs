@@ -1,14 +1,11 @@
 using Common;
-using Common.PacketImp;
 using ZalvaTec.Client;
 using ZalvaTec.Manager;
 using ZalvaTec.Models;
 using ZalvaTec.Server.Filter;
-using ZalvaTec.Server.Packet;
 using log4net;
 using SuperSocket.SocketBase;
 using SuperSocket.SocketBase.Protocol;
-using static Common.GlobalEnum;
 
 namespace ZalvaTec.Server
 {

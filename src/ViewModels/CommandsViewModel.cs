@@ -15,6 +15,7 @@ using Common;
 using Common.Models;
 using Common.Models.Function;
 using ZalvaTec.Manager;
+using CommandManager = ZalvaTec.Manager.CommandManager;
 using ZalvaTec.Models;
 using ZalvaTec.Models.Command;
 using ZalvaTec.Views;

@@ -1,16 +1,13 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using ZalvaTec.Client;
-using ZalvaTec.Events;
-using ZalvaTec.ExtensionApps;
 using ZalvaTec.Manager;
+using CommandManager = ZalvaTec.Manager.CommandManager;
 using ZalvaTec.Models;
 using ZalvaTec.Models.Command;
 using ZalvaTec.Models.Response;
-using ZalvaTec.Ui;
 using ZalvaTec.Views;
 using ZalvaTec.Web;
-using ZalvaTec.WebHub;
 using Microsoft.Owin.Hosting;
 using Newtonsoft.Json;
 using SuperSocket.SocketBase;
@@ -28,13 +25,11 @@ using static ZalvaTec.Manager.ProjectManager;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Win32;
 using System.Net.Sockets;
-using Common.Enums;
 using System.Text;
 using static ZalvaTec.Manager.CommandManager;
 using Common.Models;
 using Common.Models.Client;
 using Common.Models.Command;
-using Common.Enums.Command;
 using SuperSocket.WebSocket;
 using Common.Models.UI;
 using Common;
@@ -88,7 +83,7 @@ namespace ZalvaTec.ViewModels
             OpenActiveCommand = new RelayCommand(OnOpenActiveCommand);
             OpenResourcesCommand = new RelayCommand(OnOpenResourcesCommand);
 
-            ZalvaTec.Manager.DebugManager.Instance.OnGalvaRaOutput += OnGalvaRaOutput;
+            ZalvaTec.Manager.DebugManager.Instance.OnIZBlazorOutput += OnGalvaRaOutput;
             ZalvaTec.Manager.ProjectManager.Instance.OnLoadFromFileSuccess += OnLoadCCSFileSuccess;
             ZalvaTec.Manager.ProjectManager.Instance.OnLoadFromFileFailed += OnLoadCCSFileFailed;
             ZalvaTec.Manager.ServerManager.Instance.OnServerStartSuccess += OnServerStartSuccess;
@@ -506,7 +501,7 @@ namespace ZalvaTec.ViewModels
                         byte[] data = Convert.FromBase64String(Encoding.Default.GetString(requestInfo.Body));
                         ClientModel dev = JsonConvert.DeserializeObject<ClientModel>(Encoding.Default.GetString(data));
                         dev.IP = session.RemoteEndPoint.Address.ToString();
-                        ZalvaTec.Manager.ClientManager.Instance.AddOrUpdate(dev, isSendConnect: false);
+                        ZalvaTec.Manager.ClientManager.Instance.AddOrUpdate(dev, updateTimeNow: false);
                         ZalvaTec.Manager.ClientManager.Instance.NotifyAll(dev);
                     }
                     break;

@@ -1,6 +1,7 @@
 using Common.Models;
 using Common.Models.Function;
 using ZalvaTec.Manager;
+using CommandManager = ZalvaTec.Manager.CommandManager;
 using ZalvaTec.Models;
 using System;
 using System.Collections.Generic;
@@ -11,7 +12,6 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using ZalvaTec.Behaviors;
 using ZalvaTec.ViewModels;
 
 namespace ZalvaTec.Views

@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using Common;
-using ZalvaTec.Controls;
-using ZalvaTec.Extension;
 using ZalvaTec.Manager;
 
 namespace ZalvaTec.Views

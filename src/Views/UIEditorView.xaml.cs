@@ -2,6 +2,7 @@ using ZalvaTec.ViewModels;
 using Common.Models.UI;
 using Newtonsoft.Json.Linq;
 
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

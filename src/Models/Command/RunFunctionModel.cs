@@ -1,5 +1,5 @@
 using Common.Models;
-using Common.Models.Functoin;
+using Common.Models.Function;
 
 namespace ZalvaTec.Models.Command
 {

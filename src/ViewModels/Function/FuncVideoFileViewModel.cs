@@ -4,6 +4,7 @@ using Common;
 using Common.Models;
 using Common.Models.Client;
 using ZalvaTec.Manager;
+using ZalvaTec.Models;
 using ZalvaTec.Views.Function;
 using Microsoft.Win32;
 using System;

@@ -6,7 +6,6 @@ using ZalvaTec.Models;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
-using static Common.GlobalEnum;
 using static Common.Models.Function.FunctionBaseModel;
 using static ZalvaTec.Manager.ProjectManager;
 

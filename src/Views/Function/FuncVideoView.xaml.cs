@@ -1,9 +1,7 @@
 using Common.Models;
 using Common.Models.Function;
 using ZalvaTec.Manager;
-using ZalvaTec.Themes;
 using ZalvaTec.ViewModels.Function;
-using ZalvaTec.Views.Base;
 using System.Windows;
 using System.Windows.Controls;
 
