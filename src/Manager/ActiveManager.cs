@@ -160,6 +160,10 @@ namespace ZalvaTec.Manager
                             Deactived();
                         }
                     }
+                    else
+                    {
+                        Deactived();
+                    }
                 }
             }
             catch

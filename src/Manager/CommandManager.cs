@@ -1147,9 +1147,9 @@ namespace ZalvaTec.Manager
         /// <returns></returns>
         public bool NewCommandCollection(string commandName, bool isOutput, long groupId, string memo)
         {
-            // isOutput is not passed on. The new set is added only when a group with groupId
-            // exists; otherwise it is dropped and false is returned.
-            CommandCollectionModel cm = new CommandCollectionModel(commandName, groupId, memo);
+            // The new set is added only when a group with groupId exists; otherwise it is dropped
+            // and false is returned.
+            CommandCollectionModel cm = new CommandCollectionModel(commandName, groupId, memo) { IsOutput = isOutput };
             foreach (var g in ProjectManager.Instance.Project.GroupList)
             {
                 if (g.Id == groupId)
@@ -1658,10 +1658,8 @@ namespace ZalvaTec.Manager
                     else
                     {
                         //发送关机
-                        if (ServerManager.Instance.SendToClient(cml.IP, "CMMD", cml, rfm.IsOutput))
+                        if (ServerManager.Instance.SendToClient(cml.IP, "CMMD", cml, rfm.IsOutput) && rfm.IsOutput)
                         {
-                            // This success line is logged even when IsOutput is false, unlike the
-                            // all-clients branch above.
                             DebugManager.Instance.FunctionInfoOutput("【" + commandName + "关机】主机：" + cml.IP);
                         }
                     }
@@ -1671,9 +1669,15 @@ namespace ZalvaTec.Manager
                 #region 重启
                 case FunctionBaseModel.FunctionType.Reboot:
                     FunctionClientModel cmlrb = JsonConvert.DeserializeObject<FunctionClientModel>(objString);
-                    // Reboot has no all-clients branch; IsAllClient is not checked, so the IP is
-                    // always used.
-                    if (ServerManager.Instance.SendToClient(cmlrb.IP, "CMMD", cmlrb, rfm.IsOutput))
+                    if (cmlrb.IsAllClient)
+                    {
+                        ServerManager.Instance.AllClientReboot();
+                        if (rfm.IsOutput)
+                        {
+                            DebugManager.Instance.FunctionInfoOutput("【" + commandName + "重启】所有主机");
+                        }
+                    }
+                    else if (ServerManager.Instance.SendToClient(cmlrb.IP, "CMMD", cmlrb, rfm.IsOutput) && rfm.IsOutput)
                     {
                         DebugManager.Instance.FunctionInfoOutput("【重启】主机：" + cmlrb.IP);
                     }

@@ -327,8 +327,7 @@ namespace ZalvaTec.Manager
         {
             try
             {
-                string str = JsonConvert.SerializeObject(Project, Formatting.Indented);
-                str = str.Replace("\n", "").Replace("\r", "").Replace(" ", "");
+                string str = JsonConvert.SerializeObject(Project, Formatting.None);
                 using (FileStream fileStream = new FileStream(fn, FileMode.Create, FileAccess.Write, FileShare.Write))
                 {
                     if (isEncryption)

@@ -91,9 +91,8 @@ namespace ZalvaTec.Manager
             // The clone is a deep copy made by JSON round-trip and gets a new UUID.
             UISubSectionModel tModel = JsonConvert.DeserializeObject<UISubSectionModel>(JsonConvert.SerializeObject(model));
             tModel.UUID = Guid.NewGuid().ToString();
-            // The component UUIDs regenerated here are those of the source model, not the clone,
-            // so the clone keeps the source's old component UUIDs.
-            foreach (JObject jObject in model.ComponentList)
+            // The clone's components (JObjects after the round-trip) get new UUIDs too.
+            foreach (JObject jObject in tModel.ComponentList)
             {
                 jObject["UUID"] = Guid.NewGuid().ToString();
             }
@@ -138,11 +137,9 @@ namespace ZalvaTec.Manager
                 {
                     UIComponentSubViewButtonModel model = JsonConvert.DeserializeObject<UIComponentSubViewButtonModel>(json);
                     model.UUID = Guid.NewGuid().ToString();
-                    // Each child JObject here is a fresh parse, so the new UUIDs are discarded and
-                    // the cloned children keep the source UUIDs.
-                    foreach (object subModel in model.ComponentList)
+                    // The children are JObjects after the round-trip; each gets a new UUID.
+                    foreach (JObject jObject in model.ComponentList)
                     {
-                        var jObject = JObject.Parse(JsonConvert.SerializeObject(subModel));
                         jObject["UUID"] = Guid.NewGuid().ToString();
                     }
                     list.Add(model);

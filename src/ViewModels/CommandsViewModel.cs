@@ -318,9 +318,8 @@ namespace ZalvaTec.ViewModels
 
 					FunctionRowMenu.Items.Add(jumpMenu);
 
-					// This runs after the existence check, so while the set is idle it re-enables
-					// Jump even for a missing target. In that case CommandParameter stays null.
-					jumpMenu.IsEnabled = !CurCommandModel.IsRunning;
+					// Jump also stays disabled while the set runs.
+					jumpMenu.IsEnabled = jumpMenu.IsEnabled && !CurCommandModel.IsRunning;
 				}
 			}
 
@@ -1252,9 +1251,12 @@ namespace ZalvaTec.ViewModels
 					MessageBoxButton.YesNo,
 					MessageBoxImage.Warning) == MessageBoxResult.Yes)
 				{
-					// Only curCommandModel is deleted, whatever the grid's selection count shown
-					// in the prompt.
-					CommandManager.Instance.DeleteCommandCollection(curGroupModel, curCommandModel);
+					// Walks the selection backwards because removing a set shrinks SelectedItems.
+					for (int i = dataGrid.SelectedItems.Count - 1; i >= 0; i--)
+					{
+						var cm = (CommandCollectionModel)dataGrid.SelectedItems[i];
+						CommandManager.Instance.DeleteCommandCollection(CommandManager.Instance.SearchGroupModelWithGid(cm.GroupId), cm);
+					}
 
 					ProjectManager.Instance.Save(true);
 				}

@@ -439,11 +439,7 @@ namespace ZalvaTec.ViewModels
                                         }
                                         else
                                         {
-                                            if (ZalvaTec.Manager.ConfigManager.Instance.Config.CanGroupCreate != null)
-                                            {
-                                                string gid = System.Text.Encoding.UTF8.GetString(ZalvaTec.Manager.ConfigManager.Instance.Config.CanGroupCreate);
-                                                groupModel = ZalvaTec.Manager.CommandManager.Instance.SearchGroupModelWithName(gid);
-                                            }
+                                            groupModel = ZalvaTec.Manager.CommandManager.Instance.SearchGroupModelWithGid(ZalvaTec.Manager.ConfigManager.Instance.Config.GroupId);
                                             if (groupModel == null)
                                             {
                                                 groupModel = ZalvaTec.Manager.ProjectManager.Instance.Project.GroupList[0];

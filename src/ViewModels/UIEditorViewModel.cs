@@ -213,6 +213,7 @@ namespace ZalvaTec.ViewModels
                 // Acts on the selected component held in componentObj; the command parameter is
                 // not used.
                 UIManager.Instance.DeleteComponentModel(subSectionModel.ComponentList, componentObj);
+                ProjectManager.Instance.Save(true);
             }
         }
 

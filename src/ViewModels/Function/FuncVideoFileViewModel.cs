@@ -172,9 +172,7 @@ namespace ZalvaTec.ViewModels.Function
                     curClientVideoModel.VideoTimelineCommandList.Remove(item);
                 }
 
-                // Unlike the other edits on this page, timeline deletion goes through the config
-                // manager's save.
-                ConfigManager.Instance.Save();
+                ProjectManager.Instance.Save(true);
             }
         }
 
@@ -223,7 +221,7 @@ namespace ZalvaTec.ViewModels.Function
                 CheckFileExists = true,
                 CheckPathExists = true,
                 FilterIndex = 1,
-                Filter = "视频文件|*.mp4|图像文件|*.bmp;*.jepg;*.png|所有文件|*.*",
+                Filter = "视频文件|*.mp4|图像文件|*.bmp;*.jpeg;*.png|所有文件|*.*",
                 RestoreDirectory = true
             };
             if (openFileDialog.ShowDialog() == true)
@@ -260,7 +258,7 @@ namespace ZalvaTec.ViewModels.Function
                     CheckPathExists = true,
                     FilterIndex = 0,
                     Multiselect = true,
-                    Filter = "视频文件|*.mp4|图像文件|*.bmp;*.jepg;*.png|所有文件|*.*",
+                    Filter = "视频文件|*.mp4|图像文件|*.bmp;*.jpeg;*.png|所有文件|*.*",
                     RestoreDirectory = true
                 };
                 if (openFileDialog.ShowDialog() == true)

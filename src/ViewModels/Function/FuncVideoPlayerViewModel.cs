@@ -84,6 +84,7 @@ namespace ZalvaTec.ViewModels.Function
 
         private void OnCancelCommand()
         {
+            OrgModel = null;
             Model = new ClientVideoPlayerModel();
 
             ButtonContent = "新建";
@@ -136,6 +137,7 @@ namespace ZalvaTec.ViewModels.Function
 
             // After saving, the form resets to a blank new player and the button labels go back to
             // create mode.
+            OrgModel = null;
             Model = new ClientVideoPlayerModel();
 
             ButtonContent = "新建";
