@@ -49,7 +49,7 @@ namespace ZalvaTec.ViewModels
             DeleteRunListCommand = new RelayCommand<object>(OnDeleteRunListCommand);
             // Disables every command whose UUID equals this collection's, so a collection cannot
             // be added to its own run or stop list.
-            foreach (var group in ProjectManager.Instance.Project.GroupList)
+            foreach (var group in ProjectManager.Instance.CloneGroupList)
             {
                 foreach (var item in group.CommandList)
                 {
@@ -156,7 +156,7 @@ namespace ZalvaTec.ViewModels
             {
                 // In edit mode the clone replaces the original in whichever group holds its UUID;
                 // GroupId is not used here, so a changed group does not move the collection.
-                foreach (var group in ProjectManager.Instance.Project.GroupList)
+                foreach (var group in ProjectManager.Instance.CloneGroupList)
                 {
                     for (int i = 0; i < group.CommandList.Count; i++)
                     {
@@ -171,7 +171,7 @@ namespace ZalvaTec.ViewModels
             else
             {
                 // A new collection is added to every group whose Id matches GroupId.
-                foreach (var group in ProjectManager.Instance.Project.GroupList)
+                foreach (var group in ProjectManager.Instance.CloneGroupList)
                 {
                     if (group.Id == Model.GroupId)
                     {
@@ -191,7 +191,7 @@ namespace ZalvaTec.ViewModels
         {
             OrgModel = ccmodel;
             Model = (CommandCollectionModel)OrgModel.Clone();
-            foreach (var group in ProjectManager.Instance.Project.GroupList)
+            foreach (var group in ProjectManager.Instance.CloneGroupList)
             {
                 foreach (var item in group.CommandList)
                 {

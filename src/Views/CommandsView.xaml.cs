@@ -343,6 +343,42 @@ namespace ZalvaTec.Views
         #endregion
 
         /// <summary>
+        /// A click on a group's name toggles that group's command list through the view model, which
+        /// reads the group grid's SelectedIndex.
+        /// </summary>
+        private void GroupName_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            GroupDataGrid.SelectedItem = (sender as FrameworkElement).DataContext;
+            viewModel.GSelectionChangedCommand.Execute(GroupDataGrid);
+        }
+
+        /// <summary>
+        /// Selecting a command set makes it, and its group, the current ones.
+        /// </summary>
+        private void commandDataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            viewModel.CSelectionChangedCommand.Execute((sender as DataGrid).SelectedItem);
+        }
+
+        /// <summary>
+        /// Fills the "移动到" submenu with the project's groups.
+        /// </summary>
+        private void CommandMenu_Opened(object sender, RoutedEventArgs e)
+        {
+            viewModel.OpenGroupMenuCommand.Execute(null);
+        }
+
+        private void functionDataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            viewModel.FSelectionChangedCommand.Execute(sender);
+        }
+
+        private void functionDataGrid_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+        {
+            viewModel.OpenFunctionMenuCommand.Execute(sender);
+        }
+
+        /// <summary>
         /// Toggles the left group panel; the width is saved before collapsing so reopening restores
         /// any splitter resize.
         /// </summary>

@@ -17,6 +17,12 @@ namespace ZalvaTec.Views
             var viewModel = new SettingViewModel();
             this.DataContext = viewModel;
             InitializeComponent();
+
+            // The WinForms picker takes no WPF binding: it shows and edits the reboot time by hand.
+            dateTimePicker.Format = System.Windows.Forms.DateTimePickerFormat.Time;
+            dateTimePicker.ShowUpDown = true;
+            dateTimePicker.Value = viewModel.Model.RebootTime;
+            dateTimePicker.ValueChanged += (s, e) => viewModel.Model.RebootTime = dateTimePicker.Value;
         }
     }
 }
