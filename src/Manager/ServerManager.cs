@@ -14,7 +14,6 @@ using log4net;
 using SuperSocket.ClientEngine;
 using SuperSocket.SocketBase;
 using SuperSocket.SocketBase.Config;
-using SuperSocket.SocketBase.Logging;
 using SuperSocket.SocketBase.Protocol;
 
 namespace ZalvaTec.Manager
