@@ -29,6 +29,21 @@ namespace ZalvaTec.Views
 
         #region Option
 
+        private void MainDataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            viewModel.MSelectionChangedCommand.Execute(sender);
+        }
+
+        private void SubDataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            viewModel.SSelectionChangedCommand.Execute(sender);
+        }
+
+        private void ComponentDataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            viewModel.CSelectionChangedCommand.Execute(sender);
+        }
+
         /// <summary>
         /// When the drop is not over a row, the outputs stay null and 0; the caller uses the null
         /// to ignore the drop.

@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using ZalvaTec.ViewModels.UI.Component;
 
 namespace ZalvaTec.Views.UI
@@ -29,6 +30,12 @@ namespace ZalvaTec.Views.UI
         public void EditModel(object componentObj)
         {
             viewModel.EditModel(componentObj);
+        }
+
+        private void CommandList_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            var item = ((ListBox)sender).SelectedItem;
+            if (item != null) viewModel.SelectCommand.Execute(item);
         }
 
 

@@ -34,6 +34,11 @@ namespace ZalvaTec.Views.UI
 
 
         #region Option 
+        private void ComponentDataGrid_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            viewModel.CSelectionChangedCommand.Execute(sender);
+        }
+
         /// <summary>
         /// Reorders only this button's own components and does not call Save, unlike the editor
         /// page.
