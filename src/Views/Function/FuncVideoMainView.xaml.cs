@@ -60,5 +60,26 @@ namespace ZalvaTec.Views.Function
                 ContinuePlayGB.Visibility = Visibility.Visible;
             }
         }
+
+        /// <summary>
+        /// Only the user's choice of group clears the chosen file; EditModel setting GroupId keeps it.
+        /// </summary>
+        private void GroupCB_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ComboBox cb = (ComboBox)sender;
+            if (cb.SelectedIndex >= 0 && (cb.IsDropDownOpen || cb.IsKeyboardFocusWithin))
+            {
+                viewModel.GroupSelectionChangedCommand.Execute(cb.SelectedIndex);
+            }
+        }
+
+        private void EventGroupCB_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ComboBox cb = (ComboBox)sender;
+            if (cb.SelectedIndex >= 0 && (cb.IsDropDownOpen || cb.IsKeyboardFocusWithin))
+            {
+                viewModel.EventGroupSelectionChangedCommand.Execute(cb.SelectedIndex);
+            }
+        }
     }
 }
