@@ -37,7 +37,7 @@ namespace Common
         /// <summary>
         /// www 目录版本，大于配置中的版本时更新
         /// </summary>
-        public static int wwwVer => 1;
+        public static int wwwVer => 2;
 
         /// <summary>
         /// 程序数据目录，不存在时创建
