@@ -1,8 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using System;
-using System.Globalization;
-using System.Windows.Data;
 using System.Windows.Input;
 using ZalvaTec.Manager;
 
@@ -29,26 +26,6 @@ namespace ZalvaTec.ViewModels
             {
                 ExtensionManager.Instance.ShowMainView(extension.GetType().FullName);
             }
-        }
-    }
-
-    /// <summary>
-    /// Shows a loaded extension's name, or its description when the parameter is "desc".
-    /// </summary>
-    public class ExtensionInfoConverter : IValueConverter
-    {
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            if (value == null)
-            {
-                return null;
-            }
-            return parameter as string == "desc" ? ExtensionManager.Instance.GetDesc(value) : ExtensionManager.Instance.GetFuncName(value);
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            throw new NotImplementedException();
         }
     }
 }

@@ -44,6 +44,7 @@ namespace Common.Models.UI
             Index = index;
             TitleCN = Helper.ToBase64(titleCN);
             TitleEN = Helper.ToBase64(titleEN);
+            Enable = true;
         }
 
         /// <summary>

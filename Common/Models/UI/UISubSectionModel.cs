@@ -35,6 +35,7 @@ namespace Common.Models.UI
         public void Create(string title)
         {
             Title = Helper.ToBase64(title);
+            Enable = true;
         }
 
         public object Clone()

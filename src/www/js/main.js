@@ -1,12 +1,9 @@
-// Browser pad: opens the server's WebSocket, draws the command buttons of the pad layout (IZUI),
-// shows the hosts (CLIE, VOLM) and switch states (SWSW), and sends "Collection#<command>" when a
-// button is pressed.
+// Browser pad: opens the server's WebSocket, draws the command buttons of the pad layout (IZUI)
+// and sends "Collection#<command>" when a button is pressed.
 var WEB_SOCKET_PORT = 17180; // ConfigModel.WebSocketPort
 var ws;
-var clients = {};
-var switches = {};
 
-// Text the server stores as Base64 of UTF-8 (titles, names, memos, and every frame body).
+// Text the server stores as Base64 of UTF-8 (titles, names, and every frame body).
 function fromBase64(text) {
     if (!text) return '';
     var bin = atob(text);
@@ -48,20 +45,7 @@ function readFrames(data) {
 }
 
 function handle(key, obj) {
-    if (key === 'IZUI') {
-        drawUI(obj);
-    } else if (key === 'CLIE') {
-        (obj.List || []).forEach(function (c) { clients[c.IP + '/' + c.Type] = c; });
-        drawStatus();
-    } else if (key === 'VOLM' && obj.VolumeModel) {
-        for (var k in clients) {
-            if (clients[k].IP === obj.VolumeModel.IP) clients[k].Volume = obj.VolumeModel.Volume;
-        }
-        drawStatus();
-    } else if (key === 'SWSW') {
-        switches[obj.FullName + '/' + obj.IP] = obj;
-        drawStatus();
-    }
+    if (key === 'IZUI') drawUI(obj);
 }
 
 function drawUI(ui) {
@@ -85,18 +69,6 @@ function drawUI(ui) {
             });
         });
     });
-}
-
-function drawStatus() {
-    var list = document.getElementById('status');
-    list.innerHTML = '';
-    for (var k in clients) {
-        var c = clients[k];
-        add('li', list, (fromBase64(c.Memo) || c.IP) + ' ' + c.IP + ' ' + (c.Connected ? '在线' : '离线') + ' 音量 ' + c.Volume);
-    }
-    for (var s in switches) {
-        add('li', list, switches[s].FullName + ' ' + switches[s].IP + ' ' + switches[s].Status);
-    }
 }
 
 connect();
