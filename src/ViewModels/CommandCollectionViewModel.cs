@@ -156,7 +156,7 @@ namespace ZalvaTec.ViewModels
             {
                 // In edit mode the clone replaces the original in whichever group holds its UUID;
                 // GroupId is not used here, so a changed group does not move the collection.
-                foreach (var group in ProjectManager.Instance.CloneGroupList)
+                foreach (var group in ProjectManager.Instance.Project.GroupList)
                 {
                     for (int i = 0; i < group.CommandList.Count; i++)
                     {
@@ -171,7 +171,7 @@ namespace ZalvaTec.ViewModels
             else
             {
                 // A new collection is added to every group whose Id matches GroupId.
-                foreach (var group in ProjectManager.Instance.CloneGroupList)
+                foreach (var group in ProjectManager.Instance.Project.GroupList)
                 {
                     if (group.Id == Model.GroupId)
                     {

@@ -1254,8 +1254,8 @@ namespace ZalvaTec.ViewModels
 					// Walks the selection backwards because removing a set shrinks SelectedItems.
 					for (int i = dataGrid.SelectedItems.Count - 1; i >= 0; i--)
 					{
-						var cm = (CommandCollectionModel)dataGrid.SelectedItems[i];
-						CommandManager.Instance.DeleteCommandCollection(CommandManager.Instance.SearchGroupModelWithGid(cm.GroupId), cm);
+						// The grid is the nested one of a group row, so its DataContext is that group.
+						CommandManager.Instance.DeleteCommandCollection((GroupModel)dataGrid.DataContext, (CommandCollectionModel)dataGrid.SelectedItems[i]);
 					}
 
 					ProjectManager.Instance.Save(true);
