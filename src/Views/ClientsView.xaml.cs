@@ -1,4 +1,6 @@
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using ZalvaTec.ViewModels;
 
 namespace ZalvaTec.Views
@@ -17,6 +19,21 @@ namespace ZalvaTec.Views
         private void DataGrid_CellEditEnding(object sender, DataGridCellEditEndingEventArgs e)
         {
             ((ClientsViewModel)DataContext).CellEditEndingCommand.Execute(null);
+        }
+
+        /// <summary>
+        /// Selects just the right-clicked row, so the menu acts on it.
+        /// </summary>
+        private void DataGrid_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            DataGrid dd = sender as DataGrid;
+            var tt = ItemsControl.ContainerFromElement(dd, e.OriginalSource as DependencyObject) as DataGridRow;
+            if (tt != null)
+            {
+                dd.UnselectAll();
+                tt.IsSelected = true;
+                e.Handled = true;
+            }
         }
     }
 }

@@ -43,6 +43,21 @@ namespace ZalvaTec.Views.UI
         /// Reorders only this button's own components and does not call Save, unlike the editor
         /// page.
         /// </summary>
+        /// <summary>
+        /// Selects just the right-clicked row, so the menu acts on it.
+        /// </summary>
+        private void DataGrid_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            DataGrid dd = sender as DataGrid;
+            var tt = ItemsControl.ContainerFromElement(dd, e.OriginalSource as DependencyObject) as DataGridRow;
+            if (tt != null)
+            {
+                dd.UnselectAll();
+                tt.IsSelected = true;
+                e.Handled = true;
+            }
+        }
+
         private void ComponentDataGrid_Drop(object sender, DragEventArgs e)
         {
             if (e.Data.GetData(typeof(JObject)) is JObject ttt)
