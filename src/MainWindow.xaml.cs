@@ -16,6 +16,15 @@ namespace ZalvaTec
         public MainWindow()
         {
             InitializeComponent();
+            // The video-file page reads the project's groups when built, so it is built again for
+            // another project.
+            ProjectManager.Instance.OnLoadFromFileSuccess += fn =>
+            {
+                if (VideoFileFrame.Content != null)
+                {
+                    VideoFileFrame.Content = new FuncVideoFileView();
+                }
+            };
         }
 
         /// <summary>

@@ -14,6 +14,7 @@ namespace Common.Models
         private bool isRunning;
         private bool isEnabled = true;
         private bool isSelected;
+        private ObservableCollection<object> functionList = new ObservableCollection<object>();
 
         public CommandCollectionModel()
         {
@@ -41,7 +42,11 @@ namespace Common.Models
         /// <summary>
         /// 功能列表，项为功能 Model 或 JObject
         /// </summary>
-        public ObservableCollection<object> FunctionList { get; set; } = new ObservableCollection<object>();
+        public ObservableCollection<object> FunctionList
+        {
+            get => functionList;
+            set => SetProperty(ref functionList, value);
+        }
 
         /// <summary>
         /// 执行前停止的指令名

@@ -143,6 +143,15 @@ namespace ZalvaTec.Manager
                 cl.Connected = false;
             }
 
+            // A set saved while it ran is stored as running; nothing runs right after a load.
+            foreach (var g in Project.GroupList)
+            {
+                foreach (var cmd in g.CommandList)
+                {
+                    cmd.IsRunning = false;
+                }
+            }
+
             filePath = fn;
             LoadSuccess = true;
 

@@ -654,6 +654,7 @@ namespace ZalvaTec.ViewModels
 
             if ((bool)dialog.ShowDialog())
             {
+                ZalvaTec.Manager.CommandManager.Instance.StopAllCommand(true);
                 ZalvaTec.Manager.ProjectManager.Instance.LoadFromFile(dialog.FileName);
 
                 if (ConfigManager.Instance.Config.History.FirstOrDefault(x => x == dialog.FileName) == null)
@@ -672,6 +673,7 @@ namespace ZalvaTec.ViewModels
         {
             if (System.IO.File.Exists(path))
             {
+                ZalvaTec.Manager.CommandManager.Instance.StopAllCommand(true);
                 ZalvaTec.Manager.ProjectManager.Instance.LoadFromFile(path);
             }
             else

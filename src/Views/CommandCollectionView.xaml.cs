@@ -32,11 +32,13 @@ namespace ZalvaTec.Views
         }
 
         /// <summary>
-        /// Edits a copy of an existing set.
+        /// Edits a copy of an existing set. The save keeps it in its group, so the group is not
+        /// offered for change (Move does that).
         /// </summary>
         public void Load(CommandCollectionModel cmd)
         {
             viewModel.EditModel(cmd);
+            GroupCB.IsEnabled = false;
         }
     }
 }

@@ -1,6 +1,7 @@
 using ZalvaTec.ViewModels.Function;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace ZalvaTec.Views.Function
 {
@@ -25,10 +26,25 @@ namespace ZalvaTec.Views.Function
             e.Handled = true;
         }
 
+        /// <summary>
+        /// Right-click selects the file under the pointer, so the menu acts on that file.
+        /// </summary>
+        private void VideoDataGrid_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            DataGrid dataGrid = (DataGrid)sender;
+            DataGridRow row = ItemsControl.ContainerFromElement(dataGrid, e.OriginalSource as DependencyObject) as DataGridRow;
+            if (row != null)
+            {
+                dataGrid.UnselectAll();
+                row.IsSelected = true;
+                e.Handled = true;
+            }
+        }
+
         private void VideoMenu_Opened(object sender, RoutedEventArgs e)
         {
-            // The move menu lists the groups as they are now, once a file has been selected.
-            if (viewModel.CurClientVideoModel != null)
+            // The move menu lists the groups as they are now, when the grid under it has a file selected.
+            if (((sender as ContextMenu).PlacementTarget as DataGrid)?.SelectedItem != null)
             {
                 viewModel.OpenVideoMenuCommand.Execute(null);
             }
