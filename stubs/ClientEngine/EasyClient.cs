@@ -2,6 +2,7 @@
 // is done by AsyncTcpSession of the served SuperSocket.ClientEngine.Core 0.9.0.
 using System;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using SuperSocket.ProtoBase;
 
@@ -10,6 +11,9 @@ namespace SuperSocket.ClientEngine
     /// <summary>A TCP client whose received bytes are cut into packages by a filter and handed to a handler.</summary>
     public class EasyClient
     {
+        /// <summary>A connect that has not ended by then counts as failed.</summary>
+        private const int ConnectTimeout = 5000;
+
         private Action<byte[], int, int> receive;
         private AsyncTcpSession session;
 
@@ -30,7 +34,10 @@ namespace SuperSocket.ClientEngine
             };
         }
 
-        /// <summary>Connects; the task's result is false when the connection failed (Error has then been raised).</summary>
+        /// <summary>
+        /// Connects; the task always ends: true when connected, false when the connection was refused or failed
+        /// (Error has then been raised) or did not end within the time limit (the attempt is then dropped).
+        /// </summary>
         public Task<bool> ConnectAsync(EndPoint remoteEndPoint)
         {
             if (receive == null)
@@ -38,7 +45,7 @@ namespace SuperSocket.ClientEngine
                 throw new InvalidOperationException("This client has not been initialized.");
             }
             var connected = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-            var newSession = new AsyncTcpSession();
+            var newSession = new Session();
             newSession.Connected += (sender, e) => connected.TrySetResult(true);
             newSession.Closed += (sender, e) => connected.TrySetResult(false);
             newSession.Error += (sender, e) =>
@@ -59,21 +66,73 @@ namespace SuperSocket.ClientEngine
             };
             session = newSession;
             newSession.Connect(remoteEndPoint);
+            Task.Delay(ConnectTimeout).ContinueWith(t =>
+            {
+                if (connected.TrySetResult(false))
+                {
+                    newSession.Close();
+                }
+            });
             return connected.Task;
         }
 
+        /// <summary>Sends; a session that is not connected, or drops while sending, raises Error.</summary>
         public void Send(byte[] data)
         {
-            if (!IsConnected)
+            try
             {
-                throw new InvalidOperationException("The socket is not connected.");
+                if (!IsConnected)
+                {
+                    throw new InvalidOperationException("The socket is not connected.");
+                }
+                session.Send(new ArraySegment<byte>(data));
             }
-            session.Send(new ArraySegment<byte>(data));
+            catch (Exception ex)
+            {
+                Error?.Invoke(this, new ErrorEventArgs(ex));
+            }
         }
 
         public void Close()
         {
             session?.Close();
+        }
+
+        /// <summary>
+        /// AsyncTcpSession whose connect always reports its end: 0.9.0's own Connect drops a Socket.ConnectAsync
+        /// that completes at once, and then raises no event at all.
+        /// </summary>
+        private class Session : AsyncTcpSession
+        {
+            private Socket socket;
+
+            public override void Connect(EndPoint remoteEndPoint)
+            {
+                socket = new Socket(remoteEndPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+                var e = new SocketAsyncEventArgs { RemoteEndPoint = remoteEndPoint };
+                e.Completed += (sender, args) => Connected(args);
+                if (!socket.ConnectAsync(e))
+                {
+                    Connected(e);
+                }
+            }
+
+            /// <summary>Hands the connected socket to the session, which raises Connected and starts receiving, or Error.</summary>
+            private void Connected(SocketAsyncEventArgs e)
+            {
+                ProcessConnect(socket, null, null, e.SocketError == SocketError.Success ? null : new SocketException((int)e.SocketError));
+                e.Dispose();
+            }
+
+            /// <summary>Also drops a connect that is still pending.</summary>
+            public override void Close()
+            {
+                if (!IsConnected)
+                {
+                    socket?.Dispose();
+                }
+                base.Close();
+            }
         }
     }
 }

@@ -6,6 +6,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
+using ZalvaTec.Client;
 using Xunit;
 using ZalvaTec.Manager;
 using ZalvaTec.Server.Filter;
@@ -36,7 +38,8 @@ namespace ZalvaTec.Tests
         {
             device.Start();
             client.Initialize(filter, (StringPackageInfo p) => packages.Add(p));
-            Assert.True(client.ConnectAsync(device.LocalEndpoint).Result);
+            var connect = client.ConnectAsync(device.LocalEndpoint);
+            Assert.True(connect.Wait(10000) && connect.Result);
             peer = device.AcceptTcpClient();
             foreach (byte[] read in reads)
             {
@@ -72,6 +75,30 @@ namespace ZalvaTec.Tests
             Assert.Equal("AvtronSys&PrivoTec", package.Key);
             Assert.Equal("0102030405060708", package.Body);
             Assert.False(packages.TryTake(out _, 200), "the ninth byte alone is no package");
+        }
+
+        /// <summary>
+        /// A TCP step (ServerManager.SendTCP) connects, sends its hex content, and ends when the device refuses.
+        /// </summary>
+        [Fact]
+        public void TcpStep_SendsHexContent_AndEndsOnRefusal()
+        {
+            device.Start();
+            int port = ((IPEndPoint)device.LocalEndpoint).Port;
+            var step = new MyEasyClient("127.0.0.1", port, false);
+            Assert.True(Task.Run(() => step.ConnectAndSend(true, "AA 0D")).Wait(10000));
+            peer = device.AcceptTcpClient();
+            var read = new byte[2];
+            Assert.Equal(2, peer.GetStream().Read(read, 0, 2));
+            Assert.Equal(new byte[] { 0xAA, 0x0D }, read);
+            step.Close();
+
+            device.Stop();
+            var refused = new MyEasyClient("127.0.0.1", port, false);
+            Exception error = null;
+            refused.Error += (sender, e) => error = e.Exception;
+            Assert.True(Task.Run(() => refused.ConnectAndSend(false, "x")).Wait(10000));
+            Assert.NotNull(error);
         }
     }
 }

@@ -1,8 +1,12 @@
 using Common;
 using Common.Models;
 using Common.Models.Command;
+using Common.Models.Function;
 using Newtonsoft.Json;
 using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.Linq;
 using System.Text;
 using Xunit;
 
@@ -38,6 +42,32 @@ namespace ZalvaTec.Tests
         public void HexStrToByte_StripsSpaces(string hex, byte[] expected)
         {
             Assert.Equal(expected, Helper.HexStrToByte(hex));
+        }
+
+        /// <summary>
+        /// What FuncUdpViewModel's save refuses: content the step's conversion cannot read.
+        /// </summary>
+        [Theory]
+        [InlineData("0x0D")]
+        [InlineData("AA,BB")]
+        public void HexStrToByte_ThrowsOnATypo(string hex)
+        {
+            Assert.ThrowsAny<Exception>(() => Helper.HexStrToByte(hex));
+        }
+
+        /// <summary>
+        /// The step dialogs refuse through BaseViewModel.ValidateModel: a step with no host or a negative delay.
+        /// </summary>
+        [Fact]
+        public void StepModel_RefusesNoHostAndANegativeDelay()
+        {
+            var step = new FunctionUdpModel { IP = "192.168.1.20", Port = 4352, Content = "x" };
+            Assert.True(Validator.TryValidateObject(step, new ValidationContext(step), null, true));
+
+            var results = new List<ValidationResult>();
+            step = new FunctionUdpModel { Port = 0, Delay = -1 };
+            Assert.False(Validator.TryValidateObject(step, new ValidationContext(step), results, true));
+            Assert.Equal(new[] { "Delay", "IP", "Port" }, results.Select(r => r.MemberNames.Single()).OrderBy(n => n));
         }
 
         [Fact]

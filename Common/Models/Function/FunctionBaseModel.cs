@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using Newtonsoft.Json;
 using System;
+using Common.Attributes;
 
 namespace Common.Models.Function
 {
@@ -148,6 +149,7 @@ namespace Common.Models.Function
         /// <summary>
         /// 执行后延时（秒）
         /// </summary>
+        [Delay]
         public float Delay { get; set; }
 
         /// <summary>

@@ -1,3 +1,5 @@
+using Common.Attributes;
+
 namespace Common.Models.Function
 {
     /// <summary>
@@ -21,6 +23,7 @@ namespace Common.Models.Function
 
         private string filePath;
 
+        [IP]
         public string IP { get; set; }
 
         /// <summary>

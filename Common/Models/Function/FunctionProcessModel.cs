@@ -1,3 +1,5 @@
+using Common.Attributes;
+
 namespace Common.Models.Function
 {
     /// <summary>
@@ -16,6 +18,7 @@ namespace Common.Models.Function
             CloseKeyword = 2,
         }
 
+        [IP]
         public string IP { get; set; }
 
         public ProcessType Control { get; set; }

@@ -1,3 +1,5 @@
+using Common.Attributes;
+
 namespace Common.Models.Function
 {
     /// <summary>
@@ -5,6 +7,7 @@ namespace Common.Models.Function
     /// </summary>
     public class FunctionSerialModel : FunctionBaseModel
     {
+        [IP]
         public string IP { get; set; }
 
         /// <summary>

@@ -1,3 +1,5 @@
+using Common.Attributes;
+
 namespace Common.Models.Function
 {
     /// <summary>
@@ -5,8 +7,10 @@ namespace Common.Models.Function
     /// </summary>
     public class FunctionUdpModel : FunctionBaseModel
     {
+        [IP]
         public string IP { get; set; }
 
+        [Port]
         public int Port { get; set; }
 
         public string Content { get; set; }

@@ -1,5 +1,6 @@
 using Common.Models.Client;
 using System.Collections.ObjectModel;
+using Common.Attributes;
 
 namespace Common.Models.Function
 {
@@ -31,6 +32,7 @@ namespace Common.Models.Function
             VideoNext = 7,
         }
 
+        [IP]
         public string IP { get; set; }
 
         public long PlayerId { get; set; }

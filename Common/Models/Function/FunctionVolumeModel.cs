@@ -1,3 +1,5 @@
+using Common.Attributes;
+
 namespace Common.Models.Function
 {
     /// <summary>
@@ -28,6 +30,7 @@ namespace Common.Models.Function
             Value = volume;
         }
 
+        [IP]
         public string IP { get; set; }
 
         public VolumeType Type { get; set; }

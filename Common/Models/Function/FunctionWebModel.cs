@@ -1,3 +1,5 @@
+using Common.Attributes;
+
 namespace Common.Models.Function
 {
     /// <summary>
@@ -14,6 +16,7 @@ namespace Common.Models.Function
             Close = 1,
         }
 
+        [IP]
         public string IP { get; set; }
 
         public string Url { get; set; }

@@ -61,12 +61,6 @@ namespace ZalvaTec.ViewModels.Function
                 return;
             }
 
-            if (string.IsNullOrEmpty(Model.IP))
-            {
-                MessageBox.Show("请选择【主机】");
-                return;
-            }
-
             if (string.IsNullOrEmpty(Model.PortName))
             {
                 MessageBox.Show("请输入【串口】");

@@ -47,22 +47,24 @@ namespace ZalvaTec.ViewModels.Function
                 return;
             }
 
-            if (Helper.IsValidIp(Model.IP) == false)
-            {
-                MessageBox.Show("请输入正确的【IP地址】");
-                return;
-            }
-
-            if (Helper.IsValidPort(Model.Port) == false)
-            {
-                MessageBox.Show("请输入正确的【端口】");
-                return;
-            }
-
             if (string.IsNullOrEmpty(Model.Content))
             {
                 MessageBox.Show("请输入正确的【发送数据】");
                 return;
+            }
+
+            if (Model.IsHex)
+            {
+                // The step runs the same conversion, outside any try.
+                try
+                {
+                    Helper.HexStrToByte(Model.Content);
+                }
+                catch
+                {
+                    MessageBox.Show("请输入正确的【16进制数据】");
+                    return;
+                }
             }
 
             if (OrgModel != null)
