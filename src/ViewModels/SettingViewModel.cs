@@ -51,14 +51,15 @@ namespace ZalvaTec.ViewModels
                     MessageBox.Show("请选择【组】");
                     return;
                 }
-                // Compared against the old config before it is replaced, so the check must run
-                // ahead of the assignment below.
-                if (Model.IP != ConfigManager.Instance.Config.IP || Model.Port != ConfigManager.Instance.Config.Port || Model.WebPort != ConfigManager.Instance.Config.WebPort)
+                // Compared against the old config before it is replaced; the title is updated
+                // after, so it shows the new IP and port.
+                bool changed = Model.IP != ConfigManager.Instance.Config.IP || Model.Port != ConfigManager.Instance.Config.Port || Model.WebPort != ConfigManager.Instance.Config.WebPort;
+                ConfigManager.Instance.Config = Model;
+                if (changed)
                 {
                     ProjectManager.Instance.UpdateAppTitle();
                     DebugManager.Instance.InfoOutput("【设置】IP或端口已修改,请重启应用");
                 }
-                ConfigManager.Instance.Config = Model;
                 ConfigManager.Instance.Save();
                 window.Close();
             }

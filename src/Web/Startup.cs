@@ -1,4 +1,6 @@
 using Common;
+using Microsoft.Owin.FileSystems;
+using Microsoft.Owin.StaticFiles;
 using Owin;
 
 namespace ZalvaTec.Web
@@ -11,7 +13,7 @@ namespace ZalvaTec.Web
     {
         public void Configuration(IAppBuilder app)
         {
-            app.UseFileServer(Helper.wwwPath);
+            app.UseFileServer(new FileServerOptions { FileSystem = new PhysicalFileSystem(Helper.wwwPath) });
         }
     }
 }

@@ -1,19 +1,57 @@
 // Stand-in for the OWIN self-host (Owin's IAppBuilder, Microsoft.Owin.Hosting's WebApp, and the static-file
-// serving a Startup sets up), which no registry here serves; HTTP is answered by System.Net.HttpListener.
+// serving of Microsoft.Owin.StaticFiles and Microsoft.Owin.FileSystems that a Startup sets up), which no registry
+// here serves; HTTP is answered by System.Net.HttpListener.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Reflection;
 using System.Threading.Tasks;
+using Microsoft.Owin.FileSystems;
+using Microsoft.Owin.StaticFiles;
 using Owin;
 
 namespace Owin
 {
     public interface IAppBuilder
     {
-        /// <summary>Answers GET and HEAD with the files under rootDirectory; "/" and folders answer their index.html.</summary>
-        IAppBuilder UseFileServer(string rootDirectory);
+        /// <summary>Adds a middleware; this stand-in takes the FileServerOptions that UseFileServer hands it.</summary>
+        IAppBuilder Use(object middleware, params object[] args);
+    }
+
+    public static class FileServerExtensions
+    {
+        /// <summary>Answers GET and HEAD with the files of options.FileSystem; "/" and folders answer their index.html.</summary>
+        public static IAppBuilder UseFileServer(this IAppBuilder builder, FileServerOptions options)
+        {
+            return builder.Use(options);
+        }
+    }
+}
+
+namespace Microsoft.Owin.FileSystems
+{
+    public interface IFileSystem
+    {
+    }
+
+    /// <summary>The files under a folder of this machine.</summary>
+    public class PhysicalFileSystem : IFileSystem
+    {
+        public PhysicalFileSystem(string root)
+        {
+            Root = Path.GetFullPath(root).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+        }
+
+        public string Root { get; }
+    }
+}
+
+namespace Microsoft.Owin.StaticFiles
+{
+    public class FileServerOptions
+    {
+        public IFileSystem FileSystem { get; set; }
     }
 }
 
@@ -70,9 +108,10 @@ namespace Microsoft.Owin.Hosting
 
             private readonly List<string> roots = new List<string>();
 
-            public IAppBuilder UseFileServer(string rootDirectory)
+            public IAppBuilder Use(object middleware, params object[] args)
             {
-                roots.Add(Path.GetFullPath(rootDirectory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar);
+                // Only the files of a PhysicalFileSystem are served.
+                roots.Add(((PhysicalFileSystem)((FileServerOptions)middleware).FileSystem).Root);
                 return this;
             }
 

@@ -24,8 +24,6 @@ namespace SuperSocket.SocketBase
         ServerShutdown,
         /// <summary>The peer closed the connection.</summary>
         ClientClosing,
-        /// <summary>The server's code closed the session.</summary>
-        ServerClosing,
         /// <summary>A handler of the session's events threw.</summary>
         ApplicationError,
         /// <summary>Sending or receiving failed.</summary>

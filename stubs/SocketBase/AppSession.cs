@@ -48,11 +48,6 @@ namespace SuperSocket.SocketBase
             }
         }
 
-        public virtual void Close()
-        {
-            Close(CloseReason.ServerClosing);
-        }
-
         /// <summary>Closes the connection once and raises the server's SessionClosed with the reason.</summary>
         internal void Close(CloseReason reason)
         {

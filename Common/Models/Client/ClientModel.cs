@@ -36,7 +36,10 @@ namespace Common.Models.Client
 
         private string memo;
         private string onlineTime;
-        private bool connected;
+        /// <summary>
+        /// A client read from CONN/INFO is online; loading a project and a closed session set false.
+        /// </summary>
+        private bool connected = true;
         private bool isChecked;
         private uint volume;
 
@@ -53,7 +56,7 @@ namespace Common.Models.Client
             set => SetProperty(ref memo, value);
         }
 
-        public string MacAddress { get; set; }
+        public string MacAddress { get; set; } = "";
 
         /// <summary>
         /// 客户端版本

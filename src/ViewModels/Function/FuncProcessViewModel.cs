@@ -33,22 +33,6 @@ namespace ZalvaTec.ViewModels.Function
         /// </summary>
         public ObservableCollection<ComboxModel> Controls { get; } = new ObservableCollection<ComboxModel>();
 
-        public int ControlId
-        {
-            get => (int)Model.Control;
-            set
-            {
-                Model.Control = (ProcessType)value;
-                OnPropertyChanged();
-                OnPropertyChanged(nameof(IsKeyword));
-            }
-        }
-
-        /// <summary>
-        /// The keyword is used only to close a process by keyword.
-        /// </summary>
-        public bool IsKeyword => Model.Control == ProcessType.CloseKeyword;
-
         public FuncProcessViewModel(CommandCollectionModel ccm)
         {
             CommandCollection = ccm;
@@ -69,8 +53,6 @@ namespace ZalvaTec.ViewModels.Function
         {
             this.OrgModel = amodel;
             this.Model = (FunctionProcessModel)amodel.Clone();
-            OnPropertyChanged(nameof(ControlId));
-            OnPropertyChanged(nameof(IsKeyword));
 
             MakeChecked(Model.IP);
         }
@@ -94,19 +76,15 @@ namespace ZalvaTec.ViewModels.Function
                 return;
             }
 
-            if (string.IsNullOrEmpty(Model.IP))
-            {
-                MessageBox.Show("请选择【主机】");
-                return;
-            }
-
-            if (IsKeyword && string.IsNullOrEmpty(Model.KeyName))
+            // The keyword is used only to close a process by keyword, the path otherwise.
+            bool isKeyword = Model.Control == ProcessType.CloseKeyword;
+            if (isKeyword && string.IsNullOrEmpty(Model.KeyName))
             {
                 MessageBox.Show("请输入【关键字】");
                 return;
             }
 
-            if (!IsKeyword && (Model.ExePath == null || Model.ExePath.Length == 0))
+            if (!isKeyword && (Model.ExePath == null || Model.ExePath.Length == 0))
             {
                 MessageBox.Show("请输入【程序路径】");
                 return;

@@ -40,10 +40,6 @@ namespace ZalvaTec.Views.UI
         }
 
         /// <summary>
-        /// Reorders only this button's own components and does not call Save, unlike the editor
-        /// page.
-        /// </summary>
-        /// <summary>
         /// Selects just the right-clicked row, so the menu acts on it.
         /// </summary>
         private void DataGrid_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
@@ -58,6 +54,10 @@ namespace ZalvaTec.Views.UI
             }
         }
 
+        /// <summary>
+        /// Reorders only this button's own components and does not call Save, unlike the editor
+        /// page.
+        /// </summary>
         private void ComponentDataGrid_Drop(object sender, DragEventArgs e)
         {
             if (e.Data.GetData(typeof(JObject)) is JObject ttt)
