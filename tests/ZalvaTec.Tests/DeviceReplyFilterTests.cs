@@ -7,8 +7,8 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using ZalvaTec.Client;
 using Xunit;
+using ZalvaTec.Client;
 using ZalvaTec.Manager;
 using ZalvaTec.Server.Filter;
 
