@@ -424,7 +424,7 @@ namespace ZalvaTec.ViewModels
 
 				menu.Items.Add(MenuPaste);
 
-				MenuPaste.IsEnabled = !CurCommandModel.IsRunning;
+				MenuPaste.IsEnabled = curCommandModel != null && !curCommandModel.IsRunning;
 			}
 		}
 
@@ -776,7 +776,7 @@ namespace ZalvaTec.ViewModels
 
 		private void OnPasteFunctionCommand()
 		{
-			if (CurCommandModel.IsRunning)
+			if (CurCommandModel == null || CurCommandModel.IsRunning)
 			{
 				return;
 			}
@@ -1198,14 +1198,14 @@ namespace ZalvaTec.ViewModels
 
 		private void OnOpenGroupMenuCommand()
 		{
+			GroupMenus.Clear();
+
 			if (curCommandModel == null)
 			{
 				return;
 			}
 
 			Console.WriteLine("OnCommandGroupMenuCommand");
-
-			GroupMenus.Clear();
 
 			foreach (var item in ProjectManager.Instance.Project.GroupList)
 			{
@@ -1239,7 +1239,7 @@ namespace ZalvaTec.ViewModels
 		private void OnDeleteCommandCollectionCommand(DataGrid dataGrid)
 		{
 
-			if (CurCommandModel.IsRunning)
+			if (CurCommandModel == null || CurCommandModel.IsRunning)
 			{
 				return;
 			}
