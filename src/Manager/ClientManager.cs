@@ -182,7 +182,7 @@ namespace ZalvaTec.Manager
                 if (Helper.IsValidMac(mac))
                 {
                     var macAddress = Helper.FormatMac(mac);
-                    var udpClient = new UdpClient();
+                    using var udpClient = new UdpClient();
                     // The packet goes to the limited broadcast address, so only hosts on the local
                     // segment receive it; the port is not read by the packet format.
                     udpClient.Connect(IPAddress.Broadcast, 50000);

@@ -148,9 +148,8 @@ namespace ZalvaTec.Manager
                 {
                     foreach (string rcname in cm.StopCommandList)
                     {
-                        // After Remove, the index is not stepped back, so the element that shifts
-                        // into slot i is skipped in this pass. Each name is normally expected to
-                        // match at most one thread.
+                        // After Remove, the index is stepped back, so the element that shifts
+                        // into slot i is checked too: a repeatable set may run in several threads.
                         for (int i = 0; i < CommandCollectionThreadList.Count; i++)
                         {
                             Thread ct = CommandCollectionThreadList[i];
@@ -163,6 +162,7 @@ namespace ZalvaTec.Manager
                                 // never reach its own reset at the end of RunCommandCollection.
                                 IsRunCommandCollectionModelWithName(ct.Name, false);
                                 CommandCollectionThreadList.Remove(ct);
+                                i--;
                             }
                         }
                     }
@@ -281,12 +281,13 @@ namespace ZalvaTec.Manager
         public void StopAllCommand(bool isOutput)
         {
             // Every registered thread is aborted, including the one making the call when
-            // RunFunction triggers this from inside a running set; in that case the abort ends the
-            // caller too.
+            // RunFunction triggers this from inside a running set; that one is aborted last, once
+            // the others are stopped and delisted, since its abort ends the call.
+            Thread self = null;
             for (int i = CommandCollectionThreadList.Count - 1; i >= 0; i--)
             {
                 Thread t = CommandCollectionThreadList[i];
-                t.Abort();
+                if (t == Thread.CurrentThread) self = t; else t.Abort();
                 // The set's IsRunning is cleared here because an aborted thread skips the reset at
                 // the end of RunCommandCollection.
                 IsRunCommandCollectionModelWithName(t.Name, false);
@@ -297,6 +298,7 @@ namespace ZalvaTec.Manager
             {
                 DebugManager.Instance.InfoOutput("【停止全部指令】");
             }
+            self?.Abort();
         }
 
         /// <summary>
@@ -1695,26 +1697,26 @@ namespace ZalvaTec.Manager
                     }
                     if (fmdl.FType == FunctionBaseModel.FunctionType.Udp)
                     {
-                        // A new UdpClient is created for every send. IPAddress.Parse and
-                        // Convert.ToInt32 run outside the try, so a malformed IP or port throws
-                        // out of RunFunction instead of being logged.
-                        UdpClient uc = new UdpClient();
-                        byte[] bts;
-                        //16进制
-                        if (udpmdl.IsHex)
-                        {
-                            // In hex mode Content is converted with Helper.HexStrToByte; otherwise
-                            // it is sent as UTF-8 text.
-                            bts = Helper.HexStrToByte(udpmdl.Content);
-                        }
-                        //字符串
-                        else
-                        {
-                            bts = Encoding.UTF8.GetBytes(udpmdl.Content);
-                        }
-                        IPEndPoint iep1 = new IPEndPoint(IPAddress.Parse(udpmdl.IP), Convert.ToInt32(udpmdl.Port));
+                        // A new UdpClient is created for every send and disposed after it. The
+                        // content, IP and port are parsed inside the try, so a malformed one is
+                        // logged like a failed send.
+                        using UdpClient uc = new UdpClient();
                         try
                         {
+                            byte[] bts;
+                            //16进制
+                            if (udpmdl.IsHex)
+                            {
+                                // In hex mode Content is converted with Helper.HexStrToByte; otherwise
+                                // it is sent as UTF-8 text.
+                                bts = Helper.HexStrToByte(udpmdl.Content);
+                            }
+                            //字符串
+                            else
+                            {
+                                bts = Encoding.UTF8.GetBytes(udpmdl.Content);
+                            }
+                            IPEndPoint iep1 = new IPEndPoint(IPAddress.Parse(udpmdl.IP), Convert.ToInt32(udpmdl.Port));
                             uc.Send(bts, bts.Length, iep1);
                         }
                         catch (Exception ex)

@@ -138,13 +138,20 @@ namespace ZalvaTec.Manager
         }
 
         /// <summary>
-        /// async void: errors here are not caught and surface on the thread pool.
+        /// async void: errors are caught and logged here, since nothing awaits it.
         /// </summary>
         private async void ResponseStateAsync()
         {
-            await connection.InvokeAsync("ResponseState",
-                Common.Helper.MachineNumber,
-                ActiveManager.Instance.ActiveState);
+            try
+            {
+                await connection.InvokeAsync("ResponseState",
+                    Common.Helper.MachineNumber,
+                    ActiveManager.Instance.ActiveState);
+            }
+            catch (Exception e)
+            {
+                DebugManager.Instance.LogErrorOutput("【ResponseState】" + e.Message);
+            }
         }
 
         public async Task ConnectAsync()
@@ -152,8 +159,11 @@ namespace ZalvaTec.Manager
             try
             {
                 // The connection counts as up only after Online succeeds; if it fails, isConnected
-                // stays false and the timer retries.
-                await connection.StartAsync();
+                // stays false and the timer retries Online on the connection already started.
+                if (connection.State == HubConnectionState.Disconnected)
+                {
+                    await connection.StartAsync();
+                }
                 await connection.InvokeAsync("Online",
                     Common.Helper.MachineNumber,
                     Assembly.GetExecutingAssembly().GetName().Version.ToString(),

@@ -327,9 +327,7 @@ namespace ZalvaTec.Manager
                 this.backupDateTime = DateTime.Now;
             }
 
-            SaveAs(fileName);
-
-            return true;
+            return SaveAs(fileName);
         }
 
         public bool SaveAs(string fn)
@@ -487,7 +485,7 @@ namespace ZalvaTec.Manager
 
         public int SumCommandCountOfGroup(long groupid)
         {
-            return Project.GroupList.Where(i => i.Id == groupid).Count();
+            return Project.GroupList.Where(i => i.Id == groupid).Sum(i => i.CommandList.Count);
         }
 
         public bool UpdateTrialSerialNumber(string serialNumber, bool isValid, int days)

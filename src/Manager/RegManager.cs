@@ -13,7 +13,7 @@ namespace ZalvaTec.Manager
         public static void AutoRunRemove()
         {
             RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run");
-            key.SetValue("ZalvaTecAutoRun", "");
+            key.DeleteValue("ZalvaTecAutoRun", false);
             key.Close();
         }
 

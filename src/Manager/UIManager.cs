@@ -148,8 +148,8 @@ namespace ZalvaTec.Manager
                 {
                     var jsonModel = JObject.Parse(json);
                     jsonModel["UUID"] = Guid.NewGuid().ToString();
-                    // Non-SubView clones are added as JObject, not as typed models, which matches
-                    // the JObject cast in SearchComponentModel.
+                    // Non-SubView clones are added as JObject, not as typed models, like the
+                    // components loaded from a file.
                     list.Add(jsonModel);
                 }
             }
@@ -225,14 +225,14 @@ namespace ZalvaTec.Manager
                     for (int i = 0; i < elementSubModel.ComponentList.Count; i++)
                     {
                         object objModel = elementSubModel.ComponentList[i];
-                        // Assumes every stored component is a JObject with a UUID; a typed model
-                        // or a missing UUID throws here.
-                        JObject jsonModel = (JObject)objModel;
+                        // A stored component is a JObject once loaded from a file, or a typed model
+                        // from InitUI; either is read as a JObject with a UUID.
+                        JObject jsonModel = objModel as JObject ?? JObject.FromObject(objModel);
 
                         if (jsonModel["UUID"].ToString() == cuuid)
                         {
                             subSectionModel = elementSubModel;
-                            componentObj = jsonModel;
+                            componentObj = objModel;
                             index = i;
                             break;
                         }

@@ -98,7 +98,7 @@ namespace ZalvaTec.Manager
                 foreach (var item in ProjectManager.Instance.Project.VideoGroupList)
                 {
                     string w = System.Text.Encoding.UTF8.GetString(item.Name);
-                    if (gname == w)
+                    if (gname == w && item != gmodel)
                     {
                         return "【组名】已存在";
                     }

@@ -4,6 +4,7 @@ using Common.Models.Response;
 using ZalvaTec.Models.Response;
 using System;
 using System.Collections.ObjectModel;
+using System.Threading;
 using SuperSocket.SocketBase;
 using SuperSocket.WebSocket;
 
@@ -174,8 +175,8 @@ namespace ZalvaTec.Manager
         {
             // Decremented before the event so subscribers receive the count that excludes the
             // closing session.
-            count--;
-            OnWebSocketClosed(session, count);
+            int left = Interlocked.Decrement(ref count);
+            OnWebSocketClosed(session, left);
             Console.WriteLine("closed=" + session.RemoteEndPoint.ToString());
         }
 
@@ -187,7 +188,7 @@ namespace ZalvaTec.Manager
         {
             // Incremented before sending so broadcasts from other threads already include this
             // session.
-            count++;
+            int connected = Interlocked.Increment(ref count);
             byte[] b = Helper.MakeHeader8ByteData("IZUI", ProjectManager.Instance.Project.UIModel);
             session.TrySend(b, 0, b.Length);
 
@@ -207,7 +208,7 @@ namespace ZalvaTec.Manager
                 session.TrySend(b, 0, b.Length);
             }
 
-            OnWebSocketConnected(session, count);
+            OnWebSocketConnected(session, connected);
         }
 
         private void Ws_NewMessageReceived(WebSocketSession session, string value)
