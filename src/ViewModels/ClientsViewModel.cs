@@ -40,31 +40,31 @@ namespace ZalvaTec.ViewModels
         public ICommand CancelCommand { get; }
         public bool IsShowIOS
         {
-            // Each filter setter re-runs the view filter at once; ClientList must already have a
-            // View, so these are only valid after the constructor has created the source.
-            set { isShowIOS = value; ClientList.View.Refresh(); }
+            // Each filter setter re-runs the view filter at once; while no client list is loaded
+            // ClientList has no View and there is nothing to refresh.
+            set { isShowIOS = value; ClientList.View?.Refresh(); }
             get { return isShowIOS; }
         }
         public bool IsShowSuperClient
         {
-            set { isShowSuperClient = value; ClientList.View.Refresh(); }
+            set { isShowSuperClient = value; ClientList.View?.Refresh(); }
             get { return isShowSuperClient; }
         }
         public bool IsShowAndroid
         {
-            set { isShowAndroid = value; ClientList.View.Refresh(); }
+            set { isShowAndroid = value; ClientList.View?.Refresh(); }
             get { return isShowAndroid; }
         }
         public bool IsShowWeb
         {
-            set { isShowWeb = value; ClientList.View.Refresh(); }
+            set { isShowWeb = value; ClientList.View?.Refresh(); }
             get { return isShowWeb; }
         }
         public string FilterText
         {
             // Any change, including to an empty string, refreshes the view; an empty FilterText
             // matches every client because Contains("") is true.
-            set { filterText = value; ClientList.View.Refresh(); }
+            set { filterText = value; ClientList.View?.Refresh(); }
             get { return filterText; }
         }
         public CollectionViewSource ClientList { get; set; }

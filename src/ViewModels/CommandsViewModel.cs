@@ -387,11 +387,10 @@ namespace ZalvaTec.ViewModels
 
 			FunctionRowMenu.Items.Add(MenuDelete);
 
-			MenuPaste.IsEnabled = CanPaste();
+			MenuPaste.IsEnabled = CanPaste() && !CurCommandModel.IsRunning;
 
-			// Every edit and run action is disabled while the current command set is running. This
-			// also overrides the CanPaste result assigned just above.
-			MenuCut.IsEnabled = MenuDelete.IsEnabled = MenuRun.IsEnabled = MenuPaste.IsEnabled = MenuEdit.IsEnabled = MenuAdd.IsEnabled =
+			// Every edit and run action is disabled while the current command set is running.
+			MenuCut.IsEnabled = MenuDelete.IsEnabled = MenuRun.IsEnabled = MenuEdit.IsEnabled = MenuAdd.IsEnabled =
 			MenuClone.IsEnabled = MenuCopy.IsEnabled = !CurCommandModel.IsRunning;
 		}
 
@@ -828,6 +827,10 @@ namespace ZalvaTec.ViewModels
 						// would be undone by the delete.
 						CommandManager.Instance.DeleteFunction(item.OriginalUUID, jobject);
 					}
+
+					// A cut is pasted once; pasting it again would duplicate the functions with
+					// the same UUIDs.
+					Clipboard.Clear();
 				}
 
 				ProjectManager.Instance.Save(true);

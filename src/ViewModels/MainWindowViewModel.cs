@@ -49,6 +49,7 @@ namespace ZalvaTec.ViewModels
         bool started = false;
         bool stoped;
         string startServerText = "启动服务端";
+        string lastTimingMinute;
 
         public ICommand AboutCommand { get; }
         public ICommand NewCommand { get; }
@@ -191,7 +192,14 @@ namespace ZalvaTec.ViewModels
             {
                 return;
             }
-            this.Func(command);
+            try
+            {
+                this.Func(command);
+            }
+            catch (Exception ex)
+            {
+                ZalvaTec.Manager.DebugManager.Instance.ErrorOutput("【WebSocket】执行失败 （" + command + "）" + ex.Message);
+            }
         }
 
         void timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
@@ -220,6 +228,12 @@ namespace ZalvaTec.ViewModels
             {
                 return;
             }
+            // Timed commands run on the first tick of their minute and not again within it.
+            string minute = t.ToString("yyyy-MM-dd HH:mm");
+            if (System.Threading.Interlocked.Exchange(ref lastTimingMinute, minute) == minute)
+            {
+                return;
+            }
             foreach (GroupModel group in ProjectManager.Instance.Project.GroupList)
             {
                 for (int j = group.CommandList.Count - 1; j >= 0; j--)
@@ -232,7 +246,7 @@ namespace ZalvaTec.ViewModels
                             continue;
                         }
 
-                        if (cm.SendTime.ToString("HH:mm:00") == t.ToString("HH:mm:ss"))
+                        if (cm.SendTime.ToString("HH:mm") == t.ToString("HH:mm"))
                         {
                             RunCommandModel rc = new RunCommandModel(cm, false, cm.IsOutput, true);
                             CommandManager.Instance.CheckAndRunCommand(rc, CommandRunType.TimeRun);
@@ -465,7 +479,7 @@ namespace ZalvaTec.ViewModels
                         }
                         catch (Exception exception)
                         {
-                            Console.WriteLine("OnRequestReceived:" + exception.Message);
+                            ZalvaTec.Manager.DebugManager.Instance.LogErrorOutput("OnRequestReceived:" + exception.Message);
                         }
                     }
                     break;
@@ -763,7 +777,7 @@ namespace ZalvaTec.ViewModels
                 var port = funcs[2];
                 var message = funcs[3];
 
-                var udp = new UdpClient();
+                using var udp = new UdpClient();
 
                 byte[] buffer = System.Text.Encoding.UTF8.GetBytes(message);
 

@@ -225,6 +225,11 @@ namespace ZalvaTec.ViewModels
 
         private void OnComponentEditCommand()
         {
+            if (componentObj == null)
+            {
+                return;
+            }
+
             string json = JsonConvert.SerializeObject(componentObj);
             // Only the base Type is needed here to choose the editor window; the window then edits
             // the original object.

@@ -247,6 +247,7 @@ namespace ZalvaTec.Views
         /// </summary>
         private void commandDataGrid_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
+            e.Handled = true;
 
             MouseWheelEventArgs eventArg = new MouseWheelEventArgs(e.MouseDevice, e.Timestamp, e.Delta);
             eventArg.RoutedEvent = MouseWheelEvent;

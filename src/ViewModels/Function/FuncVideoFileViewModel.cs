@@ -243,9 +243,7 @@ namespace ZalvaTec.ViewModels.Function
         private void OnNewFileCommand(ClientVideoGroupModel model)
         {
             // The group comes from the command parameter, so files are added to the group whose
-            // menu was used, not to the last selected one.
-            this.curGroupModel = model;
-
+            // menu was used, not to the last selected one, and the selected file keeps its group.
             try
             {
                 string resourcesdir = Helper.AppDataPath("ZalvaTec") + @"\www\resources";
@@ -273,7 +271,7 @@ namespace ZalvaTec.ViewModels.Function
                             {
                                 string convertedPath = strPath.Replace(Helper.AppDataPath("ZalvaTec") + @"\www\resources", "");
 
-                                VideoManager.Instance.NewVideoFile(curGroupModel.VideoList, convertedPath);
+                                VideoManager.Instance.NewVideoFile(model.VideoList, convertedPath);
                             }
                         }
                     }

@@ -24,9 +24,6 @@ namespace ZalvaTec.ViewModels.UI.Component
 
         public UIPowerButtonViewModel(ObservableCollection<object> componentList)
         {
-
-            MakeChecked();
-
             ObjectList = componentList;
 
             // 设置初始laout
@@ -45,6 +42,7 @@ namespace ZalvaTec.ViewModels.UI.Component
             model.ButtonFontSize = ConfigManager.Instance.Config.DefaultButtonFontSize;
 
             Model = model;
+            MakeChecked();
         }
 
         public void EditModel(object componentObj)

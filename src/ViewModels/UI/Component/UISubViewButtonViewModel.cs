@@ -269,6 +269,11 @@ namespace ZalvaTec.ViewModels.UI.Component
 
         private void OnEditComponentCommand()
         {
+            if (componentObj == null)
+            {
+                return;
+            }
+
             // Read as the base model only to learn Type; the untyped componentObj is then passed
             // to the matching dialog, which does its own typed copy.
             Common.Models.UI.Commponent.UIComponentBaseModel controlType = JsonConvert.DeserializeObject<Common.Models.UI.Commponent.UIComponentBaseModel>(JsonConvert.SerializeObject(componentObj));

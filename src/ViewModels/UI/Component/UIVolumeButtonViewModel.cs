@@ -29,7 +29,6 @@ namespace ZalvaTec.ViewModels.UI.Component
         /// <param name="list"></param>
         public UIVolumeButtonViewModel(ObservableCollection<object> list)
         {
-            MakeChecked();
             ObjectList = list;
             UIComponentVolumeButtonModel m = new UIComponentVolumeButtonModel();
             m.Type = UIComponentBaseModel.UIComponentType.Volume;
@@ -47,6 +46,7 @@ namespace ZalvaTec.ViewModels.UI.Component
             m.TitleFontSize = ConfigManager.Instance.Config.DefaultTitleFontSize;
             m.ButtonFontSize = ConfigManager.Instance.Config.DefaultButtonFontSize;
             Model = m;
+            MakeChecked();
         }
 
         /// <summary>
