@@ -221,7 +221,7 @@ namespace ZalvaTec.ViewModels.Function
                 CheckFileExists = true,
                 CheckPathExists = true,
                 FilterIndex = 1,
-                Filter = "视频文件|*.mp4|图像文件|*.bmp;*.jpeg;*.png|所有文件|*.*",
+                Filter = "视频文件|*.mp4|图像文件|*.bmp;*.jpg;*.jpeg;*.png|所有文件|*.*",
                 RestoreDirectory = true
             };
             if (openFileDialog.ShowDialog() == true)
@@ -256,7 +256,7 @@ namespace ZalvaTec.ViewModels.Function
                     CheckPathExists = true,
                     FilterIndex = 0,
                     Multiselect = true,
-                    Filter = "视频文件|*.mp4|图像文件|*.bmp;*.jpeg;*.png|所有文件|*.*",
+                    Filter = "视频文件|*.mp4|图像文件|*.bmp;*.jpg;*.jpeg;*.png|所有文件|*.*",
                     RestoreDirectory = true
                 };
                 if (openFileDialog.ShowDialog() == true)
