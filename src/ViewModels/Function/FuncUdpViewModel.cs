@@ -55,7 +55,7 @@ namespace ZalvaTec.ViewModels.Function
 
             if (Model.IsHex)
             {
-                // The step runs the same conversion, outside any try.
+                // The step runs the same conversion; bad hex is refused here, not only logged at run time.
                 try
                 {
                     Helper.HexStrToByte(Model.Content);
