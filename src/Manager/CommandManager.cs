@@ -105,7 +105,7 @@ namespace ZalvaTec.Manager
                                     DebugManager.Instance.FunctionErrorOutput(errMsg);
                                 }
                                 res.ResponseCode = ResponseModel.Code.CanNotRepeatRun;
-                                res.ResponseContent = Helper.ToBase64(errMsg); ;
+                                res.ResponseContent = Helper.ToBase64(errMsg);
                                 return res;
                             }
                         }
@@ -128,7 +128,7 @@ namespace ZalvaTec.Manager
                                 string errMsg = "【" + typeString + "】指令名：<" + commandName + "> 执行失败，因为<" + rcname + ">正在执行中";
                                 DebugManager.Instance.FunctionErrorOutput(errMsg);
                                 res.ResponseCode = ResponseModel.Code.CanNotRunNeedFinish;
-                                res.ResponseContent = Helper.ToBase64(errMsg); ;
+                                res.ResponseContent = Helper.ToBase64(errMsg);
                                 return res;
                             }
                         }
@@ -235,7 +235,7 @@ namespace ZalvaTec.Manager
                 // Each step is round-tripped through JSON into FunctionBaseModel only to read
                 // CanRun; the untouched original object is still what gets passed on for
                 // execution.
-                foreach (var fobj in (ObservableCollection<object>)cm.FunctionList)
+                foreach (var fobj in cm.FunctionList)
                 {
                     string fj = JsonConvert.SerializeObject(fobj);
                     if (JsonConvert.DeserializeObject<FunctionBaseModel>(fj).CanRun)
@@ -381,10 +381,10 @@ namespace ZalvaTec.Manager
         /// <param name="ip"></param>
         public void RunFTaskbarMenu(string ip)
         {
-            FunctionSystemModel FCMmd = new FunctionSystemModel(ip, FunctionSystemModel.SystemMode.ShowHideWnd);
+            FunctionSystemModel fm = new FunctionSystemModel(ip, FunctionSystemModel.SystemMode.ShowHideWnd);
             // Sent as system control with output turned off, so neither the send nor its result is
             // logged through this path.
-            RunFunctionModel rfm = new RunFunctionModel(FCMmd, true, false, "");
+            RunFunctionModel rfm = new RunFunctionModel(fm, true, false, "");
             RunFunction(rfm);
         }
         #endregion
@@ -401,14 +401,14 @@ namespace ZalvaTec.Manager
             // This reads only the shared base fields to get FType; the subclass is decoded only
             // for extension functions, which need FullName.
             string objString = JsonConvert.SerializeObject(obj);
-            FunctionBaseModel KtlMd = JsonConvert.DeserializeObject<FunctionBaseModel>(objString);
+            FunctionBaseModel fmdl = JsonConvert.DeserializeObject<FunctionBaseModel>(objString);
             // Null arises when obj serializes to JSON null; the fixed text is returned instead of
             // throwing.
-            if (KtlMd is null)
+            if (fmdl is null)
             {
                 return "GetFunctionName Error";
             }
-            switch (KtlMd.FType)
+            switch (fmdl.FType)
             {
                 case FunctionBaseModel.FunctionType.Udp:
                     return "UDP";
@@ -522,12 +522,12 @@ namespace ZalvaTec.Manager
                 return null;
             }
             string fmdString = JsonConvert.SerializeObject(fmd);
-            FunctionBaseModel tmpString = JsonConvert.DeserializeObject<FunctionBaseModel>(fmdString);
+            FunctionBaseModel fmdl = JsonConvert.DeserializeObject<FunctionBaseModel>(fmdString);
             string titleStr = "";
             string desStr = "";
             // In the datagrid the description is shown alone; elsewhere the title (IP plus memo)
             // goes in front of it. Some branches return early with their own format.
-            switch (tmpString.FType)
+            switch (fmdl.FType)
             {
                 #region 音量控制
                 case FunctionBaseModel.FunctionType.VolumeSetting://音量控制
@@ -587,8 +587,7 @@ namespace ZalvaTec.Manager
                             if (cm is not null)
                             {
                                 string tmpmemo = Helper.HasMemo(cm.Memo);
-                                string memo = "（" + tmpmemo + "）";
-                                title = memo;
+                                title = "（" + tmpmemo + "）";
                             }
                             // The IP always goes first, and the memo in parentheses follows only
                             // when a client is found.
@@ -630,8 +629,7 @@ namespace ZalvaTec.Manager
                     if (pcmdl is not null)
                     {
                         string tmpmemo = Helper.HasMemo(pcmdl.Memo);
-                        string pcmemo = "（" + tmpmemo + "）";
-                        titleStr = pcmemo;
+                        titleStr = "（" + tmpmemo + "）";
                         // Unlike the other types, the IP appears in the title only when the client
                         // is known; otherwise the title stays empty.
                         titleStr = pcmdl.IP + ":" + titleStr + " | ";
@@ -674,13 +672,12 @@ namespace ZalvaTec.Manager
                 #region 音频控制
                 case FunctionBaseModel.FunctionType.AudioControl://音频控制
                     FunctionAudioModel amdl = JsonConvert.DeserializeObject<FunctionAudioModel>(fmdString);
-                    ClientModel ouAuCmdl;
-                    ClientManager.Instance.SearchClientModelInClientList(amdl.IP, ClientModel.ClientType.Client, out ouAuCmdl, out int ouAu_index);
-                    if (ouAuCmdl is not null)
+                    ClientModel aCmdl;
+                    ClientManager.Instance.SearchClientModelInClientList(amdl.IP, ClientModel.ClientType.Client, out aCmdl, out int a_index);
+                    if (aCmdl is not null)
                     {
-                        string tmpmemo = Helper.HasMemo(ouAuCmdl.Memo);
-                        string uMemo = "（" + tmpmemo + "）";
-                        titleStr = uMemo;
+                        string tmpmemo = Helper.HasMemo(aCmdl.Memo);
+                        titleStr = "（" + tmpmemo + "）";
                     }
                     titleStr = amdl.IP + titleStr;
                     string audioPath = Helper.FromBase64(amdl.FilePath);
@@ -778,8 +775,7 @@ namespace ZalvaTec.Manager
                     if (wCmdl is not null)
                     {
                         string tmpmemo = Helper.HasMemo(wCmdl.Memo);
-                        string wmemo = "（" + tmpmemo + "）";
-                        titleStr = wmemo;
+                        titleStr = "（" + tmpmemo + "）";
                     }
                     titleStr = wfm.IP + titleStr;
                     if (wfm.Control == FunctionWebModel.ControlType.Close)
@@ -802,8 +798,7 @@ namespace ZalvaTec.Manager
                     if (pdfctm is not null)
                     {
                         string tmpmemo = Helper.HasMemo(pdfctm.Memo);
-                        string pdfcmemo = "（" + tmpmemo + "）";
-                        titleStr = pdfcmemo;
+                        titleStr = "（" + tmpmemo + "）";
                     }
                     titleStr = pdfmdl.IP + titleStr;
                     if (pdfmdl.Control == FunctionPDFModel.ControlType.Next)
@@ -978,7 +973,7 @@ namespace ZalvaTec.Manager
             {
                 foreach (var cm in g.CommandList)
                 {
-                    foreach (var obj in (ObservableCollection<object>)cm.FunctionList)
+                    foreach (var obj in cm.FunctionList)
                     {
                         // Each step is round-tripped through JSON to read its UUID, so a step's
                         // UUID finds the set that holds it.
@@ -1097,7 +1092,7 @@ namespace ZalvaTec.Manager
                         // The recursion has no visited set, so an existing cycle that does not
                         // pass through uuid keeps descending; this check only guards against
                         // adding a new edge that closes a loop through uuid.
-                        if (SearchCommandModelInDeep((ObservableCollection<object>)cm.FunctionList, uuid))
+                        if (SearchCommandModelInDeep(cm.FunctionList, uuid))
                         {
                             return true;
                         }
@@ -1267,7 +1262,7 @@ namespace ZalvaTec.Manager
             cmdl.UUID = Guid.NewGuid().ToString();
             // After the JSON round-trip, FunctionList entries deserialize as JObject; that is what
             // makes the foreach cast and the indexer assignment work.
-            foreach (JObject fm in (ObservableCollection<object>)cmdl.FunctionList)
+            foreach (JObject fm in cmdl.FunctionList)
             {
                 fm["UUID"] = Guid.NewGuid().ToString();
             }
@@ -1588,7 +1583,7 @@ namespace ZalvaTec.Manager
                     {
                         // The fourth argument is false, which marks this as a nested run so
                         // RunCommandCollection will not reset IsRunning when it finishes.
-                        RunCommandModel runCmdL = new RunCommandModel(ccm, false, rfm.IsOutput, false);
+                        RunCommandModel runCmd = new RunCommandModel(ccm, false, rfm.IsOutput, false);
                         if (rfm.IsOutput)
                         {
                             DebugManager.Instance.FunctionInfoOutput("【" + commandName + "调用指令】指令名：<" + ccm.CommandName + ">");
@@ -1599,7 +1594,7 @@ namespace ZalvaTec.Manager
                         // rules are not applied and no thread is registered under its name. A call
                         // chain that leads back to itself never ends; SearchCommandModelInDeep is
                         // the check for that.
-                        RunCommandCollection(runCmdL);
+                        RunCommandCollection(runCmd);
                     }
                     else
                     {
@@ -1622,9 +1617,9 @@ namespace ZalvaTec.Manager
 
                 #region 开机
                 case FunctionBaseModel.FunctionType.WakeUp:
-                    FunctionClientModel cml1 = JsonConvert.DeserializeObject<FunctionClientModel>(objString);
+                    FunctionClientModel cmlwu = JsonConvert.DeserializeObject<FunctionClientModel>(objString);
                     // With IsAllClient set, the MAC address and IP in this step are ignored.
-                    if (cml1.IsAllClient)
+                    if (cmlwu.IsAllClient)
                     {
                         ServerManager.Instance.AllClientWakeUp();
                         if (rfm.IsOutput)
@@ -1635,11 +1630,11 @@ namespace ZalvaTec.Manager
                     else
                     {
                         //发送唤醒
-                        if (ClientManager.Instance.WakeUp(cml1.MacAddress))
+                        if (ClientManager.Instance.WakeUp(cmlwu.MacAddress))
                         {
                             if (rfm.IsOutput)
                             {
-                                DebugManager.Instance.FunctionInfoOutput("【" + commandName + "唤醒】Mac地址：" + cml1.MacAddress + "（" + cml1.IP + "）");
+                                DebugManager.Instance.FunctionInfoOutput("【" + commandName + "唤醒】Mac地址：" + cmlwu.MacAddress + "（" + cmlwu.IP + "）");
                             }
                         }
                     }
@@ -1716,8 +1711,8 @@ namespace ZalvaTec.Manager
                             {
                                 bts = Encoding.UTF8.GetBytes(udpmdl.Content);
                             }
-                            IPEndPoint iep1 = new IPEndPoint(IPAddress.Parse(udpmdl.IP), Convert.ToInt32(udpmdl.Port));
-                            uc.Send(bts, bts.Length, iep1);
+                            IPEndPoint iep = new IPEndPoint(IPAddress.Parse(udpmdl.IP), udpmdl.Port);
+                            uc.Send(bts, bts.Length, iep);
                         }
                         catch (Exception ex)
                         {
@@ -1767,14 +1762,14 @@ namespace ZalvaTec.Manager
                     // and PPT steps. The return ends only this step, and the set goes on to its
                     // next one.
                     if (ActiveManager.Instance.ActiveState == ActiveManager.ActiveStateType.Basic) return;
-                    FunctionVolumeModel vmdlpp = JsonConvert.DeserializeObject<FunctionVolumeModel>(objString);
-                    if (ServerManager.Instance.SendToClient(vmdlpp.IP, "CMMD", vmdlpp, rfm.IsOutput))
+                    FunctionVolumeModel vmdl = JsonConvert.DeserializeObject<FunctionVolumeModel>(objString);
+                    if (ServerManager.Instance.SendToClient(vmdl.IP, "CMMD", vmdl, rfm.IsOutput))
                     {
-                        string fip = vmdlpp.IP;
-                        string fn = GetVolumeType(vmdlpp.Type);
+                        string fip = vmdl.IP;
+                        string fn = GetVolumeType(vmdl.Type);
                         // Both branches add the value, so it is also printed for Mute, Increase
                         // and Decrease.
-                        string fc = vmdlpp.Type == FunctionVolumeModel.VolumeType.Set ? "：" + vmdlpp.Value : "：" + vmdlpp.Value;
+                        string fc = vmdl.Type == FunctionVolumeModel.VolumeType.Set ? "：" + vmdl.Value : "：" + vmdl.Value;
                         if (rfm.IsOutput)
                         {
                             DebugManager.Instance.FunctionInfoOutput("【" + commandName + "音量控制】主机：" + fip + " " + fn + fc);
@@ -1797,23 +1792,23 @@ namespace ZalvaTec.Manager
                 #region 音频控制
                 case FunctionBaseModel.FunctionType.AudioControl:
                     if (ActiveManager.Instance.ActiveState == ActiveManager.ActiveStateType.Basic) return;
-                    FunctionAudioModel amdle = JsonConvert.DeserializeObject<FunctionAudioModel>(objString);
-                    string fn2 = "";
-                    switch (amdle.Control)
+                    FunctionAudioModel amdl = JsonConvert.DeserializeObject<FunctionAudioModel>(objString);
+                    string controlName = "";
+                    switch (amdl.Control)
                     {
                         case FunctionAudioModel.ControlType.Play:
-                            fn2 = "播放";
+                            controlName = "播放";
                             break;
                         case FunctionAudioModel.ControlType.Loop:
-                            fn2 = "循环播放";
+                            controlName = "循环播放";
                             break;
                         case FunctionAudioModel.ControlType.Stop:
-                            fn2 = "停止";
+                            controlName = "停止";
                             break;
                     }
-                    if (ServerManager.Instance.SendToClient(amdle.IP, "CMMD", amdle, rfm.IsOutput))
+                    if (ServerManager.Instance.SendToClient(amdl.IP, "CMMD", amdl, rfm.IsOutput))
                     {
-                        DebugManager.Instance.FunctionInfoOutput("【" + commandName + "音频控制】主机：" + amdle.IP + " " + fn2);
+                        DebugManager.Instance.FunctionInfoOutput("【" + commandName + "音频控制】主机：" + amdl.IP + " " + controlName);
                     }
                     break;
                 #endregion
@@ -1943,7 +1938,7 @@ namespace ZalvaTec.Manager
             }
             FunctionBaseModel fb = JsonConvert.DeserializeObject<FunctionBaseModel>(JsonConvert.SerializeObject(functionModel));
 
-            ObservableCollection<object> flist = (ObservableCollection<object>)cm.FunctionList;
+            ObservableCollection<object> flist = cm.FunctionList;
             // Only the first entry with the matching UUID is removed. If the set's UUID is
             // unknown, nothing happens.
             for (int i = flist.Count - 1; i >= 0; i--)

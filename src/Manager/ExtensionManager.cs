@@ -73,11 +73,11 @@ namespace ZalvaTec.Manager
                         if (type.GetInterface("IExtension") != null)//是插件类
                         {
                             var obj = assembly.CreateInstance(type.FullName);
-                            EventInfo PrintEvent = type.GetEvent("OnOutput");
-                            if (PrintEvent != null)
+                            EventInfo outputEvent = type.GetEvent("OnOutput");
+                            if (outputEvent != null)
                             {
                                 OutputEventHandler output = new OutputEventHandler(OnOutput);
-                                PrintEvent.AddEventHandler(obj, output);
+                                outputEvent.AddEventHandler(obj, output);
                             }
                             EventInfo addFuncEvent = type.GetEvent("OnAddFunc");
                             if (addFuncEvent != null)
@@ -102,21 +102,21 @@ namespace ZalvaTec.Manager
                             EventInfo updateUIEvent = type.GetEvent("OnUpdateUI");
                             if (updateUIEvent != null)
                             {
-                                UpdateUIHandler updateFunc = new UpdateUIHandler(OnUpdateUI);
-                                updateUIEvent.AddEventHandler(obj, updateFunc);
+                                UpdateUIHandler updateUI = new UpdateUIHandler(OnUpdateUI);
+                                updateUIEvent.AddEventHandler(obj, updateUI);
                             }
 
                             EventInfo sendToSerialEvent = type.GetEvent("OnSendToSerial");
                             EventInfo sendToPadEvent = type.GetEvent("OnSendToPad");
                             if (sendToSerialEvent != null)
                             {
-                                SendToSerialHandler output = new SendToSerialHandler(OnSendToSerial);
-                                sendToSerialEvent.AddEventHandler(obj, output);
+                                SendToSerialHandler sendToSerial = new SendToSerialHandler(OnSendToSerial);
+                                sendToSerialEvent.AddEventHandler(obj, sendToSerial);
                             }
                             if (sendToPadEvent != null)
                             {
-                                SendToPadHandler output = new SendToPadHandler(OnSendToPad);
-                                sendToPadEvent.AddEventHandler(obj, output);
+                                SendToPadHandler sendToPad = new SendToPadHandler(OnSendToPad);
+                                sendToPadEvent.AddEventHandler(obj, sendToPad);
                             }
                             // Every matching type in an assembly is added, so one file can provide
                             // several add-ins.
@@ -158,7 +158,7 @@ namespace ZalvaTec.Manager
                 Content = content,
                 IsHex = isHex
             };
-            ((FunctionBaseModel)fm).FType = FunctionBaseModel.FunctionType.Serial;
+            fm.FType = FunctionBaseModel.FunctionType.Serial;
 
             // The message is shown only when the command was handed to a client.
             if (ServerManager.Instance.SendToClient(ip, "CMMD", fm, true))
@@ -363,11 +363,11 @@ namespace ZalvaTec.Manager
             List<RSwitchStatusModel> list = new List<RSwitchStatusModel>();
             foreach (var ex in extensionList)
             {
-                var statusItem = ex.GetType().GetMethod("GetStatus");
+                var statusMethod = ex.GetType().GetMethod("GetStatus");
 
-                if (statusItem != null)
+                if (statusMethod != null)
                 {
-                    if (statusItem.Invoke(ex, null) is List<RSwitchStatusModel> statusList)
+                    if (statusMethod.Invoke(ex, null) is List<RSwitchStatusModel> statusList)
                     {
                         list.AddRange(statusList);
                     }
