@@ -51,10 +51,9 @@ namespace ZalvaTec.Manager
         public static ClientManager Instance => _instance.Value;
         public string GetMemoWithIP(string ip)
         {
-            ClientModel cm = null;
             // The lookup is limited to SuperClient entries, so other types with the same IP give
             // an empty result.
-            SearchClientModelInClientList(ip, ClientModel.ClientType.SuperClient, out cm, out int index);
+            SearchClientModelInClientList(ip, ClientModel.ClientType.SuperClient, out ClientModel cm, out int index);
             string result = "";
             if (cm != null)
             {
@@ -99,8 +98,8 @@ namespace ZalvaTec.Manager
         {
             // This search stops at the first match, while SearchClientModelInClientList keeps the
             // last, so the two can disagree when the list holds duplicate IP and type pairs.
-            Instance.SearchClientModelAndIndex(clientModel.IP, clientModel.Type, out ClientModel _clientModel, out int _index);
-            if (_clientModel == null)
+            Instance.SearchClientModelAndIndex(clientModel.IP, clientModel.Type, out ClientModel storedModel, out int storedIndex);
+            if (storedModel == null)
             {
                 // The list is bound to the WPF UI, so changes to it are marshalled onto the
                 // dispatcher thread.
@@ -117,7 +116,7 @@ namespace ZalvaTec.Manager
                     {
                         // The replacement model keeps the stored start time unless the caller asks
                         // for a fresh one, so online time is measured from the first connect.
-                        clientModel.StartTime = _clientModel.StartTime;
+                        clientModel.StartTime = storedModel.StartTime;
                     }
                     else
                     {
@@ -125,10 +124,10 @@ namespace ZalvaTec.Manager
                     }
                     // Memo is set locally, not by the incoming model, so it is always carried over
                     // from the stored entry.
-                    clientModel.Memo = _clientModel.Memo;
+                    clientModel.Memo = storedModel.Memo;
                     // Replacing by index, rather than Remove and Add, keeps the entry's position
                     // in the list.
-                    ProjectManager.Instance.Project.ClientList[_index] = clientModel;
+                    ProjectManager.Instance.Project.ClientList[storedIndex] = clientModel;
                 });
             }
             // Save runs after the synchronous Invoke returns, so the added or replaced entry is
@@ -373,14 +372,14 @@ namespace ZalvaTec.Manager
                             // changed model.
                             rl.List = ProjectManager.Instance.Project.ClientList;
                             rl.UpdateAllClient = true;
-                            var s = Helper.MakeHeader8ByteData("CLIE", rl);
-                            item.TrySend(s, 0, s.Length);
+                            var data = Helper.MakeHeader8ByteData("CLIE", rl);
+                            item.TrySend(data, 0, data.Length);
 
                             var swl = ExtensionManager.Instance.GetStatus();
                             foreach (var it in swl)
                             {
-                                var s3 = Helper.MakeHeader8ByteData("SWSW", it);
-                                item.TrySend(s3, 0, s3.Length);
+                                var switchData = Helper.MakeHeader8ByteData("SWSW", it);
+                                item.TrySend(switchData, 0, switchData.Length);
                             }
                         }
                         else
@@ -389,9 +388,9 @@ namespace ZalvaTec.Manager
                             Console.WriteLine(clientModel.Volume);
                             rl.UpdateAllClient = false;
                             rl.List = new ObservableCollection<ClientModel>() { clientModel };
-                            var s2 = Helper.MakeHeader8ByteData("CLIE", rl);
+                            var data = Helper.MakeHeader8ByteData("CLIE", rl);
 
-                            item.TrySend(s2, 0, s2.Length);
+                            item.TrySend(data, 0, data.Length);
                         }
                     }
                 }
@@ -407,14 +406,14 @@ namespace ZalvaTec.Manager
             rl.VolumeModel = vm;
             rl.List = new ObservableCollection<ClientModel>();
             // The payload is built once and reused for every session.
-            var s2 = Helper.MakeHeader8ByteData("VOLM", rl);
+            var data = Helper.MakeHeader8ByteData("VOLM", rl);
             foreach (MyAppSession item in ServerManager.Instance.GetAllSessions())
             {
                 // The session that reported the volume change is skipped so it is not echoed its
                 // own value.
                 if (item.RemoteEndPoint.Address.ToString() != vm.IP)
                 {
-                    item.TrySend(s2, 0, s2.Length);
+                    item.TrySend(data, 0, data.Length);
                     Console.WriteLine($"{item.RemoteEndPoint.Address.ToString()}/{vm.IP}");
                 }
             }

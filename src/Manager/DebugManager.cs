@@ -189,14 +189,14 @@ namespace ZalvaTec.Manager
             Output(msg, Brushes.Black);
             Application.Current.Dispatcher.Invoke(() =>
             {
-                Hyperlink info1 = new Hyperlink();
-                info1.NavigateUri = new Uri(link);
-                info1.Foreground = Brushes.Blue;
-                info1.IsEnabled = true;
-                info1.Inlines.Add(link);
-                info1.Cursor = Cursors.Hand;
-                info1.MouseDown += Hhh_MouseDown;
-                ConsoleParagraph.Inlines.Add(info1);
+                Hyperlink hyperlink = new Hyperlink();
+                hyperlink.NavigateUri = new Uri(link);
+                hyperlink.Foreground = Brushes.Blue;
+                hyperlink.IsEnabled = true;
+                hyperlink.Inlines.Add(link);
+                hyperlink.Cursor = Cursors.Hand;
+                hyperlink.MouseDown += Hyperlink_MouseDown;
+                ConsoleParagraph.Inlines.Add(hyperlink);
             });
         }
 
@@ -217,24 +217,23 @@ namespace ZalvaTec.Manager
                 // removal takes only that leading break.
                 if (ConsoleParagraph.Inlines.Count > MaxLines)
                 {
-                    Inline lastInline = ConsoleParagraph.Inlines.FirstInline;
-                    while (lastInline != null && !(lastInline is LineBreak))
+                    Inline firstInline = ConsoleParagraph.Inlines.FirstInline;
+                    while (firstInline != null && !(firstInline is LineBreak))
                     {
-                        ConsoleParagraph.Inlines.Remove(lastInline);
-                        lastInline = ConsoleParagraph.Inlines.FirstInline;
+                        ConsoleParagraph.Inlines.Remove(firstInline);
+                        firstInline = ConsoleParagraph.Inlines.FirstInline;
                     }
-                    if (lastInline is LineBreak)
+                    if (firstInline is LineBreak)
                     {
-                        ConsoleParagraph.Inlines.Remove(lastInline);
+                        ConsoleParagraph.Inlines.Remove(firstInline);
                     }
                 }
                 ConsoleParagraph.Inlines.Add(new LineBreak());
                 string time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss fff ");
-                Run run1 = new Run(time);
-                ConsoleParagraph.Inlines.Add(run1);
-                Run run2 = new Run(msg);
-                run2.Foreground = brush;
-                ConsoleParagraph.Inlines.Add(run2);
+                ConsoleParagraph.Inlines.Add(new Run(time));
+                Run messageRun = new Run(msg);
+                messageRun.Foreground = brush;
+                ConsoleParagraph.Inlines.Add(messageRun);
 
                 // Set inside the UI thread call so property change notifications reach the
                 // bindings on that thread.
@@ -247,7 +246,7 @@ namespace ZalvaTec.Manager
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void Hhh_MouseDown(object sender, MouseButtonEventArgs e)
+        private void Hyperlink_MouseDown(object sender, MouseButtonEventArgs e)
         {
             //具体点击后想要链接的代码
             Process.Start(((Hyperlink)sender).NavigateUri.ToString());

@@ -26,8 +26,7 @@ namespace ZalvaTec.Manager
             {
                 foreach (var item in ProjectManager.Instance.Project.VideoGroupList)
                 {
-                    string w = System.Text.Encoding.UTF8.GetString(item.Name);
-                    if (gname == w)
+                    if (gname == System.Text.Encoding.UTF8.GetString(item.Name))
                     {
                         return false;
                     }
@@ -97,8 +96,7 @@ namespace ZalvaTec.Manager
             {
                 foreach (var item in ProjectManager.Instance.Project.VideoGroupList)
                 {
-                    string w = System.Text.Encoding.UTF8.GetString(item.Name);
-                    if (gname == w && item != gmodel)
+                    if (gname == System.Text.Encoding.UTF8.GetString(item.Name) && item != gmodel)
                     {
                         return "【组名】已存在";
                     }
@@ -201,8 +199,7 @@ namespace ZalvaTec.Manager
 
         public void DeleteVideoPlayer(ClientVideoPlayerModel model)
         {
-            bool isRet = ProjectManager.Instance.Project.VideoPlayerList.Remove(model);
-            if (isRet)
+            if (ProjectManager.Instance.Project.VideoPlayerList.Remove(model))
             {
                 ProjectManager.Instance.Save(true);
             }

@@ -103,13 +103,13 @@ namespace ZalvaTec.Manager
             }
 
 
-            RCLientStatusModel ccliebtStatusModel = new RCLientStatusModel
+            RCLientStatusModel statusModel = new RCLientStatusModel
             {
                 List = new ObservableCollection<ClientModel>() { clientModel },
                 UpdateAllClient = true
             };
 
-            byte[] data = Helper.MakeHeader8ByteData("CLIE", ccliebtStatusModel);
+            byte[] data = Helper.MakeHeader8ByteData("CLIE", statusModel);
             // Unlike Send, ws is not checked here; the count guard above only holds if sessions
             // have connected, which requires Start to have run.
             foreach (var session in ws.GetAllSessions())
@@ -192,13 +192,13 @@ namespace ZalvaTec.Manager
             byte[] b = Helper.MakeHeader8ByteData("IZUI", ProjectManager.Instance.Project.UIModel);
             session.TrySend(b, 0, b.Length);
 
-            RCLientStatusModel ccliebtStatusModel1 = new RCLientStatusModel
+            RCLientStatusModel statusModel = new RCLientStatusModel
             {
                 List = ProjectManager.Instance.Project.ClientList,
                 UpdateAllClient = true
             };
 
-            b = Helper.MakeHeader8ByteData("CLIE", ccliebtStatusModel1);
+            b = Helper.MakeHeader8ByteData("CLIE", statusModel);
             session.TrySend(b, 0, b.Length);
 
             var list = ExtensionManager.Instance.GetStatus();

@@ -11,13 +11,13 @@ namespace ZalvaTec.Server.Filter
         public override StringPackageInfo ResolvePackage(IBufferStream bufferStream)
         {
             // read binary data from buffer sequence
-            int bt;
+            int bytesRead;
             int len = (int)bufferStream.Length;
             byte[] buffer = new byte[len];
             int alreadyRead = 0;
-            while ((bt = bufferStream.Read(buffer, alreadyRead, len - alreadyRead)) > 0)
+            while ((bytesRead = bufferStream.Read(buffer, alreadyRead, len - alreadyRead)) > 0)
             {
-                alreadyRead += bt;
+                alreadyRead += bytesRead;
             }
             string body = Common.Helper.ByteToHexStr(buffer);
 
