@@ -120,8 +120,7 @@ namespace ZalvaTec.Manager
                 {
                     using (StreamWriter sw = new StreamWriter(fs))
                     {
-                        string log = JsonConvert.SerializeObject(config, Formatting.Indented);
-                        sw.WriteLine(log);
+                        sw.WriteLine(JsonConvert.SerializeObject(config, Formatting.Indented));
                         sw.Flush();
                         sw.Close();
                     }

@@ -248,8 +248,7 @@ namespace ZalvaTec.Manager
         {
             if (!Directory.Exists(Helper.wwwPath))
             {
-                string path = AppDomain.CurrentDomain.BaseDirectory + @"www";
-                CopyWWWToFolder(path, Helper.AppDataPath("ZalvaTec"));
+                CopyWWWToFolder(AppDomain.CurrentDomain.BaseDirectory + @"www", Helper.AppDataPath("ZalvaTec"));
                 ConfigManager.Instance.Config.WWWVer = Helper.wwwVer;
                 ConfigManager.Instance.Save();
             }
@@ -468,8 +467,7 @@ namespace ZalvaTec.Manager
                     var nextcmm = CommandManager.Instance.SearchCommandModelWithUUID(fmcc.CommandUUID);
                     if (nextcmm != null)
                     {
-                        var t = SumCommandRunTotalDuration(nextcmm);
-                        ret += t;
+                        ret += SumCommandRunTotalDuration(nextcmm);
                     }
                     continue;
                 }
@@ -645,13 +643,13 @@ namespace ZalvaTec.Manager
                     }
                     else
                     {
-                        string srcfileName = Path.Combine(destfolderdir, Path.GetFileName(file));
+                        string destFileName = Path.Combine(destfolderdir, Path.GetFileName(file));
                         if (!Directory.Exists(destfolderdir))
                         {
                             Directory.CreateDirectory(destfolderdir);
                         }
 
-                        File.Copy(file, srcfileName, true);
+                        File.Copy(file, destFileName, true);
                     }
                 }
                 return true;

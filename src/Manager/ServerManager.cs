@@ -199,9 +199,9 @@ namespace ZalvaTec.Manager
         /// </summary>
         public bool SendToClient(string ip, string key, object fmd, bool isOutput)
         {
-            // Despite its name, the flag becomes true once any session matches the IP, and the
-            // method returns true whenever at least one send was attempted.
-            bool isAllError = false;
+            // The flag becomes true once any session matches the IP, so the method returns true
+            // whenever at least one send was attempted.
+            bool isSent = false;
             // Every session from the same IP receives the command, so a machine with several
             // connections gets it several times.
             foreach (MyAppSession session in appServer.GetAllSessions())
@@ -212,10 +212,10 @@ namespace ZalvaTec.Manager
                     // TrySend's result is ignored, so a full send queue still counts as success
                     // here.
                     session.TrySend(bytes, 0, bytes.Length);
-                    isAllError = true;
+                    isSent = true;
                 }
             }
-            if (!isAllError)
+            if (!isSent)
             {
                 if (isOutput)
                 {

@@ -118,7 +118,7 @@ namespace ZalvaTec.ViewModels
 
             System.Timers.Timer timer = new System.Timers.Timer();
             timer.Interval = 1000; //设置间隔时间,单位为毫秒
-            timer.Elapsed += timer_Elapsed; ; //设置执行函数
+            timer.Elapsed += timer_Elapsed; //设置执行函数
             timer.AutoReset = true; //设置是执行1次(false)还是多次(true)
             timer.Enabled = true; //是否执行System.Timers.Timer.Elapsed事件;
 
@@ -398,7 +398,7 @@ namespace ZalvaTec.ViewModels
             if (clientModel != null)
             {
                 clientModel.Connected = false;
-                Application.Current.Dispatcher.Invoke((Action)delegate
+                Application.Current.Dispatcher.Invoke(delegate
                 {
                     ProjectManager.Instance.Project.ClientList[index] = clientModel;
                 });
@@ -410,8 +410,7 @@ namespace ZalvaTec.ViewModels
 
         void OnRequestReceived(MyAppSession session, BinaryRequestInfo requestInfo)
         {
-            string Key = requestInfo.Key;
-            switch(Key)
+            switch(requestInfo.Key)
             {
                 case "SERV":
                     {
@@ -437,7 +436,6 @@ namespace ZalvaTec.ViewModels
                                     if (rcmodel.IsResponse)
                                     {
                                         rdata.Tag = rcmodel.Tag;
-                                        string str = JsonConvert.SerializeObject((object)rdata, Newtonsoft.Json.Formatting.Indented);
                                         byte[] Data = Common.Helper.MakeHeader8ByteData("RESP", rdata);
                                         session.TrySend(Data, 0, Data.Length);
                                     }
@@ -783,10 +781,10 @@ namespace ZalvaTec.ViewModels
 
                 System.Net.IPAddress address = System.Net.IPAddress.Parse(ipStr);
 
-                var iPEndPointCp = new System.Net.IPEndPoint(address, Convert.ToInt32(port));
+                var endPoint = new System.Net.IPEndPoint(address, Convert.ToInt32(port));
                 try
                 {
-                    udp.Send(buffer, buffer.Length, iPEndPointCp);
+                    udp.Send(buffer, buffer.Length, endPoint);
                 }
                 catch (Exception ex)
                 {
