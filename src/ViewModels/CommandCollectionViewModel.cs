@@ -128,7 +128,7 @@ namespace ZalvaTec.ViewModels
         private void OnSaveCommand(Window window)
         {
             List<System.ComponentModel.DataAnnotations.ValidationResult> errors = new List<System.ComponentModel.DataAnnotations.ValidationResult>();
-            var result = Validator.TryValidateObject(Model, new ValidationContext(Model), errors, true);
+            Validator.TryValidateObject(Model, new ValidationContext(Model), errors, true);
             if (errors.Count > 0)
             {
                 MessageBox.Show(errors[0].ErrorMessage);

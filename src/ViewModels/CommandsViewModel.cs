@@ -268,11 +268,10 @@ namespace ZalvaTec.ViewModels
 		{
 			FunctionRowMenu.Items.Clear();
 
-			var MenuSep5 = new Separator();
 			var MenuAdd = MakeAddFunctionMenu();
 
 			FunctionRowMenu.Items.Add(MenuAdd);
-			FunctionRowMenu.Items.Add(MenuSep5);
+			FunctionRowMenu.Items.Add(new Separator());
 
 			var MenuRun = new System.Windows.Controls.MenuItem
 			{
@@ -408,9 +407,7 @@ namespace ZalvaTec.ViewModels
 
 			if (CanPaste())
 			{
-				var MenuSep = new Separator();
-
-				menu.Items.Add(MenuSep);
+				menu.Items.Add(new Separator());
 
 				// 粘贴菜单
 				var MenuPaste = new System.Windows.Controls.MenuItem()
@@ -797,10 +794,10 @@ namespace ZalvaTec.ViewModels
 				if (!item.IsCut)
 				{
 					// The clipboard text is the JSON written by CopyFunction, where each entry is
-					// itself a JSON string of one function. The casts rely on ClipboardModel
-					// deserializing FunctionList as a List<object> of strings; any other shape
-					// throws and is only logged.
-					foreach (var val in (List<object>)item.FunctionList)
+					// itself a JSON string of one function. The cast relies on each entry of
+					// ClipboardModel.FunctionList being a string; any other shape throws and is
+					// only logged.
+					foreach (var val in item.FunctionList)
 					{
 						string json = (string)val;
 						var jobject = JObject.Parse(json);
@@ -809,17 +806,17 @@ namespace ZalvaTec.ViewModels
 						// from the original. A cut keeps its UUID because the original is deleted.
 						jobject["UUID"] = System.Guid.NewGuid().ToString();
 
-						((ObservableCollection<object>)curCommandModel.FunctionList).Add(jobject);
+						curCommandModel.FunctionList.Add(jobject);
 					}
 				}
 				else
 				{
-					foreach (var val in (List<object>)item.FunctionList)
+					foreach (var val in item.FunctionList)
 					{
 						string json = (string)val;
 						var jobject = JObject.Parse(json);
 
-						((ObservableCollection<object>)curCommandModel.FunctionList).Add(jobject);
+						curCommandModel.FunctionList.Add(jobject);
 
 						// On a cut, each pasted function is removed from the source command set
 						// (OriginalUUID) right after it is added here. This is why CanPaste and
@@ -873,7 +870,7 @@ namespace ZalvaTec.ViewModels
 		/// </summary>
 		private void CopyFunction(DataGrid dataGrid, bool isCut)
 		{
-			var history = new ClipboardModel
+			var clipboardModel = new ClipboardModel
 			{
 				FunctionList = new List<object>(),
 				OriginalUUID = curCommandModel.UUID,
@@ -884,14 +881,14 @@ namespace ZalvaTec.ViewModels
 			{
 				var json = JsonConvert.SerializeObject(dataGrid.SelectedItems[i]);
 
-				((List<object>)history.FunctionList).Add(json);
+				clipboardModel.FunctionList.Add(json);
 			}
 
-			var json1 = JsonConvert.SerializeObject(history, Formatting.Indented);
+			var clipboardJson = JsonConvert.SerializeObject(clipboardModel, Formatting.Indented);
 
 			Clipboard.Clear();
 
-			Clipboard.SetText(json1);
+			Clipboard.SetText(clipboardJson);
 		}
 
 		private void OnDeleteFunctionCommand()
@@ -920,7 +917,7 @@ namespace ZalvaTec.ViewModels
 				return;
 			}
 
-			CommandManager.Instance.AddFunctionToCommandCollectionModel((ObservableCollection<object>)curCommandModel.FunctionList, FDataGrid.SelectedItem);
+			CommandManager.Instance.AddFunctionToCommandCollectionModel(curCommandModel.FunctionList, FDataGrid.SelectedItem);
 
 			ProjectManager.Instance.Save(true);
 		}
@@ -957,7 +954,7 @@ namespace ZalvaTec.ViewModels
 				// Functions are matched by UUID after a JSON round trip, because list entries may
 				// be JObjects or typed models. The toggled JObject replaces the entry, so the
 				// collection raises a replace notification.
-				var functionList = (ObservableCollection<object>)curCommandModel.FunctionList;
+				var functionList = curCommandModel.FunctionList;
 
 				for (int i = 0; i < functionList.Count; i++)
 				{

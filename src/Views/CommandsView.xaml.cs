@@ -44,9 +44,9 @@ namespace ZalvaTec.Views
         /// </summary>
         private void OpenButton_Click(object sender, RoutedEventArgs e)
         {
-            for (int i1 = 0; i1 < ProjectManager.Instance.Project.GroupList.Count; i1++)
+            for (int i = 0; i < ProjectManager.Instance.Project.GroupList.Count; i++)
             {
-                ProjectManager.Instance.Project.GroupList[i1].IsVisibility = Visibility.Visible;
+                ProjectManager.Instance.Project.GroupList[i].IsVisibility = Visibility.Visible;
             }
         }
 
@@ -55,9 +55,9 @@ namespace ZalvaTec.Views
         /// </summary>
         private void CloseButton_Click(object sender, RoutedEventArgs e)
         {
-            for (int i1 = 0; i1 < ProjectManager.Instance.Project.GroupList.Count; i1++)
+            for (int i = 0; i < ProjectManager.Instance.Project.GroupList.Count; i++)
             {
-                ProjectManager.Instance.Project.GroupList[i1].IsVisibility = Visibility.Collapsed;
+                ProjectManager.Instance.Project.GroupList[i].IsVisibility = Visibility.Collapsed;
             }
         }
         /// <summary>
@@ -66,9 +66,9 @@ namespace ZalvaTec.Views
         /// </summary>
         private void GetExpander(DependencyObject parent, bool isExpanded)
         {
-            for (int i1 = 0; i1 < VisualTreeHelper.GetChildrenCount(parent); i1++)
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
             {
-                DependencyObject child = VisualTreeHelper.GetChild(parent, i1);
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
                 // GetValue(NameProperty) assumes every child exposes a non-null Name; a match is
                 // cast with "as" and used directly, so it must be an Expander.
                 if (child.GetValue(NameProperty).ToString() == "GroupExpander")
@@ -101,18 +101,18 @@ namespace ZalvaTec.Views
 
                 if (row != null)
                 {
-                    GroupModel t = row.Item as GroupModel;
+                    GroupModel dropGroupModel = row.Item as GroupModel;
                     // Dropping onto its own group does nothing, so the command is never removed
                     // and re-added to the same list.
-                    if (dragCommandCollectionModel.GroupId != t.Id)
+                    if (dragCommandCollectionModel.GroupId != dropGroupModel.Id)
                     {
                         // Removal from the old group must happen before GroupId changes, because
                         // the lookup is by the current GroupId.
                         var commandGM= CommandManager.Instance.SearchGroupModelWithGid(dragCommandCollectionModel.GroupId);
                         commandGM.CommandList.Remove(dragCommandCollectionModel);
 
-                        dragCommandCollectionModel.GroupId = t.Id;
-                        t.CommandList.Add(dragCommandCollectionModel);
+                        dragCommandCollectionModel.GroupId = dropGroupModel.Id;
+                        dropGroupModel.CommandList.Add(dragCommandCollectionModel);
                         ProjectManager.Instance.Save(true);
                     }
                 }

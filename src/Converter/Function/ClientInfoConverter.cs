@@ -66,22 +66,22 @@ namespace ZalvaTec.Converter.Function
                     ip = JsonConvert.DeserializeObject<FunctionVideoModel>(json).IP;
                     break;
                 case FunctionBaseModel.FunctionType.OpenWeb:
-                    FunctionWebModel em = JsonConvert.DeserializeObject<FunctionWebModel>(json);
-                    ip += em.IP;
+                    FunctionWebModel wmdl = JsonConvert.DeserializeObject<FunctionWebModel>(json);
+                    ip += wmdl.IP;
                     break;
                 case FunctionBaseModel.FunctionType.OpenPDF:
-                    FunctionPDFModel rm = JsonConvert.DeserializeObject<FunctionPDFModel>(json);
-                    ip += rm.IP;
+                    FunctionPDFModel pdfmdl = JsonConvert.DeserializeObject<FunctionPDFModel>(json);
+                    ip += pdfmdl.IP;
                     break;
                 case FunctionBaseModel.FunctionType.OpenPPT:
-                    FunctionPPTModel cm = JsonConvert.DeserializeObject<FunctionPPTModel>(json);
-                    ip += cm.IP;
+                    FunctionPPTModel pptmdl = JsonConvert.DeserializeObject<FunctionPPTModel>(json);
+                    ip += pptmdl.IP;
                     break;
                 case FunctionBaseModel.FunctionType.ExtensionControl:
-                    var em1 = JsonConvert.DeserializeObject<FunctionExtensionModel>(json);
+                    var emdl = JsonConvert.DeserializeObject<FunctionExtensionModel>(json);
                     // Extension functions resolve their target through the extension manager
                     // instead of a stored IP field.
-                    ip = ExtensionManager.Instance.GetFuncTarget(em1);
+                    ip = ExtensionManager.Instance.GetFuncTarget(emdl);
                     break;
                 // Unlisted types leave ip empty, so the memo lookup runs with an empty IP.
                 default:
