@@ -271,13 +271,13 @@ namespace ZalvaTec.Manager
             // matched per IP, so one pad with two connections counts twice.
             int i = 0;
             var bytes = Helper.MakeHeader8ByteData("IZUI", ProjectManager.Instance.Project.UIModel);
-            foreach (ClientModel fullInfo in ProjectManager.Instance.Project.ClientList)
+            foreach (ClientModel clientModel in ProjectManager.Instance.Project.ClientList)
             {
-                if (fullInfo.IsChecked)
+                if (clientModel.IsChecked)
                 {
                     foreach (MyAppSession session in ServerManager.Instance.GetAllSessions())
                     {
-                        if (session.RemoteEndPoint.Address.ToString() == fullInfo.IP)
+                        if (session.RemoteEndPoint.Address.ToString() == clientModel.IP)
                         {
                             i++;
                             session.TrySend(bytes, 0, bytes.Length);
@@ -305,17 +305,17 @@ namespace ZalvaTec.Manager
             mainSectionModel.Create(2, "展项控制", "EXHIBITION-ITEM");
             uiConfig.MainSectionList.Add(mainSectionModel);
             //创建展项1目录1
-            UISubSectionModel subSectionModel1 = new UISubSectionModel();
-            subSectionModel1.Create("影院视频");
-            mainSectionModel.SubSectionList.Add(subSectionModel1);
+            UISubSectionModel videoSubSectionModel = new UISubSectionModel();
+            videoSubSectionModel.Create("影院视频");
+            mainSectionModel.SubSectionList.Add(videoSubSectionModel);
             // In each row the first button shows the title and later ones have it hidden; newLine
             // true starts a new row, as with the volume and host buttons.
-            subSectionModel1.ComponentList.Add(Instance.NewTitleButton("控制", "▶ 播放", "Test", true, false));
-            subSectionModel1.ComponentList.Add(Instance.NewTitleButton("", "❙❙ 暂停", "Test", false, false));
-            subSectionModel1.ComponentList.Add(Instance.NewTitleButton("", "■ 停止", "Test", false, false));
-            subSectionModel1.ComponentList.Add(Instance.NewTitleButton("", "➥ 继续播放", "Test", false, false));
-            subSectionModel1.ComponentList.Add(Instance.NewTitleButton("", "音量+", "Test", true, true));
-            subSectionModel1.ComponentList.Add(Instance.NewTitleButton("", "音量-", "Test", false, false));
+            videoSubSectionModel.ComponentList.Add(Instance.NewTitleButton("控制", "▶ 播放", "Test", true, false));
+            videoSubSectionModel.ComponentList.Add(Instance.NewTitleButton("", "❙❙ 暂停", "Test", false, false));
+            videoSubSectionModel.ComponentList.Add(Instance.NewTitleButton("", "■ 停止", "Test", false, false));
+            videoSubSectionModel.ComponentList.Add(Instance.NewTitleButton("", "➥ 继续播放", "Test", false, false));
+            videoSubSectionModel.ComponentList.Add(Instance.NewTitleButton("", "音量+", "Test", true, true));
+            videoSubSectionModel.ComponentList.Add(Instance.NewTitleButton("", "音量-", "Test", false, false));
 
             //创建1级目录3
             mainSectionModel = new UIMainSectionModel();

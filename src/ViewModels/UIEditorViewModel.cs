@@ -130,16 +130,15 @@ namespace ZalvaTec.ViewModels
         private int UpdateLogoToAllPad(string path)
         {
             // Counts sessions a send was attempted on, not confirmed deliveries.
-            int num = 0;
+            int sendCount = 0;
             FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
             int fileLength = (int)fileStream.Length;
             byte[] buffer = new byte[fileLength];
             // A single Read call is relied on to fill the whole buffer.
             fileStream.Read(buffer, 0, fileLength);
-            string str = Convert.ToBase64String(buffer);
             UILogoModel model = new UILogoModel
             {
-                Content = str,
+                Content = Convert.ToBase64String(buffer),
             };
 
             // The Base64 logo travels inside a LOGO-tagged message built once and reused for every
@@ -151,12 +150,12 @@ namespace ZalvaTec.ViewModels
                 // KXY clients and disconnected sessions are skipped.
                 if (session.Type != Common.Models.Client.ClientModel.ClientType.KXY && session.Connected)
                 {
-                    num++;
+                    sendCount++;
                     session.TrySend(bytes, 0, bytes.Length);
                 }
             }
             fileStream.Close();
-            return num;
+            return sendCount;
         }
 
         private void OnUpdateUIToClient()
@@ -183,10 +182,6 @@ namespace ZalvaTec.ViewModels
             ContextMenu contextMenu = sender as ContextMenu;
             contextMenu.Items.Clear();
 
-            // Round-tripping through JSON reads the shared base fields from whichever concrete
-            // component type is selected.
-            string json = JsonConvert.SerializeObject(componentObj);
-            var model = JsonConvert.DeserializeObject<UIComponentBaseModel>(json);
             var editMenu = new MenuItem { Header = "编辑", InputGestureText = "Ctrl+E", Command = ComponentEditCommand };
             contextMenu.Items.Add(editMenu);
             var cloneMenu = new MenuItem { Header = "副本", InputGestureText = "Ctrl+D", Command = ComponentCloneCommand };

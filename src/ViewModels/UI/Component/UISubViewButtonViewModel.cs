@@ -90,26 +90,26 @@ namespace ZalvaTec.ViewModels.UI.Component
             DeleteComponentCommand = new RelayCommand(OnDeleteComponentCommand);
             CSelectionChangedCommand = new RelayCommand<object>(OnCSelectionChangedCommand);
             // 设置初始laout
-            Common.Models.UI.Commponent.UIComponentSubViewButtonModel raData = new Common.Models.UI.Commponent.UIComponentSubViewButtonModel();
+            Common.Models.UI.Commponent.UIComponentSubViewButtonModel model = new Common.Models.UI.Commponent.UIComponentSubViewButtonModel();
 
             // A fresh UUID per dialog. Save matches entries by UUID, so a new button can never
             // overwrite an existing one.
-            raData.UUID = Guid.NewGuid().ToString();
-            raData.Type = Common.Models.UI.Commponent.UIComponentBaseModel.UIComponentType.SubViewButton;
+            model.UUID = Guid.NewGuid().ToString();
+            model.Type = Common.Models.UI.Commponent.UIComponentBaseModel.UIComponentType.SubViewButton;
             // Starts empty so child dialogs opened from this one have a list to add into before
             // the first save.
-            raData.ComponentList = new ObservableCollection<object>();
+            model.ComponentList = new ObservableCollection<object>();
 
             // The font sizes are copied from the config once, at creation. Changing the defaults
             // later does not alter buttons that already exist.
-            raData.WebButtonFontSize = ConfigManager.Instance.Config.DefaultWebButtonFontSize;
-            raData.WebTitleFontSize = ConfigManager.Instance.Config.DefaultWebTitleFontSize;
-            raData.AndroidButtonFontSize = ConfigManager.Instance.Config.DefaultAndroidButtonFontSize;
-            raData.AndroidTitleFontSize = ConfigManager.Instance.Config.DefaultAndroidTitleFontSize;
-            raData.TitleFontSize = ConfigManager.Instance.Config.DefaultTitleFontSize;
-            raData.ButtonFontSize = ConfigManager.Instance.Config.DefaultButtonFontSize;
+            model.WebButtonFontSize = ConfigManager.Instance.Config.DefaultWebButtonFontSize;
+            model.WebTitleFontSize = ConfigManager.Instance.Config.DefaultWebTitleFontSize;
+            model.AndroidButtonFontSize = ConfigManager.Instance.Config.DefaultAndroidButtonFontSize;
+            model.AndroidTitleFontSize = ConfigManager.Instance.Config.DefaultAndroidTitleFontSize;
+            model.TitleFontSize = ConfigManager.Instance.Config.DefaultTitleFontSize;
+            model.ButtonFontSize = ConfigManager.Instance.Config.DefaultButtonFontSize;
 
-            Model = raData;
+            Model = model;
             // Both menus are rebuilt on every Opened event rather than filled once, so the items
             // always bind to this instance's current commands.
             ComponentMenu = new ContextMenu();
@@ -236,33 +236,33 @@ namespace ZalvaTec.ViewModels.UI.Component
             {
                 // Child dialogs receive Model.ComponentList, so their saves land inside this
                 // sub-view button rather than in the top-level list.
-                UIButtonView uIButtonView = new UIButtonView(Model.ComponentList);
-                uIButtonView.ShowDialog();
+                UIButtonView win = new UIButtonView(Model.ComponentList);
+                win.ShowDialog();
             }
             else if (controlType == Common.Models.UI.Commponent.UIComponentBaseModel.UIComponentType.WakeupButton)
             {
-                UIWakeupButtonView uIButtonView = new UIWakeupButtonView(Model.ComponentList);
-                uIButtonView.ShowDialog();
+                UIWakeupButtonView win = new UIWakeupButtonView(Model.ComponentList);
+                win.ShowDialog();
             }
             else if (controlType == Common.Models.UI.Commponent.UIComponentBaseModel.UIComponentType.WellcomeButton)
             {
-                UIWellcomeButtonView uIButtonView = new UIWellcomeButtonView(Model.ComponentList);
-                uIButtonView.ShowDialog();
+                UIWellcomeButtonView win = new UIWellcomeButtonView(Model.ComponentList);
+                win.ShowDialog();
             }
             else if (controlType == Common.Models.UI.Commponent.UIComponentBaseModel.UIComponentType.PowerButton)
             {
-                UIPowerButtonView uIButtonView = new UIPowerButtonView(Model.ComponentList);
-                uIButtonView.ShowDialog();
+                UIPowerButtonView win = new UIPowerButtonView(Model.ComponentList);
+                win.ShowDialog();
             }
             else if (controlType == Common.Models.UI.Commponent.UIComponentBaseModel.UIComponentType.VolumeButton)
             {
-                UIVolumeButtonView uIButtonView = new UIVolumeButtonView(Model.ComponentList);
-                uIButtonView.ShowDialog();
+                UIVolumeButtonView win = new UIVolumeButtonView(Model.ComponentList);
+                win.ShowDialog();
             }
             else if (controlType == Common.Models.UI.Commponent.UIComponentBaseModel.UIComponentType.UdpButton)
             {
-                UIUdpButtonView uIButtonView = new UIUdpButtonView(Model.ComponentList);
-                uIButtonView.ShowDialog();
+                UIUdpButtonView win = new UIUdpButtonView(Model.ComponentList);
+                win.ShowDialog();
             }
 
         }
@@ -276,45 +276,45 @@ namespace ZalvaTec.ViewModels.UI.Component
 
             // Read as the base model only to learn Type; the untyped componentObj is then passed
             // to the matching dialog, which does its own typed copy.
-            Common.Models.UI.Commponent.UIComponentBaseModel controlType = JsonConvert.DeserializeObject<Common.Models.UI.Commponent.UIComponentBaseModel>(JsonConvert.SerializeObject(componentObj));
+            Common.Models.UI.Commponent.UIComponentBaseModel baseModel = JsonConvert.DeserializeObject<Common.Models.UI.Commponent.UIComponentBaseModel>(JsonConvert.SerializeObject(componentObj));
 
-            if (controlType.Type == Common.Models.UI.Commponent.UIComponentBaseModel.UIComponentType.Button)
+            if (baseModel.Type == Common.Models.UI.Commponent.UIComponentBaseModel.UIComponentType.Button)
             {
-                UIButtonView uIButtonView = new UIButtonView(Model.ComponentList);
+                UIButtonView win = new UIButtonView(Model.ComponentList);
                 // EditModel must run before ShowDialog, because ShowDialog blocks until the window
                 // closes.
-                uIButtonView.EditModel(componentObj);
-                uIButtonView.ShowDialog();
+                win.EditModel(componentObj);
+                win.ShowDialog();
             }
-            else if (controlType.Type == Common.Models.UI.Commponent.UIComponentBaseModel.UIComponentType.PowerButton)
+            else if (baseModel.Type == Common.Models.UI.Commponent.UIComponentBaseModel.UIComponentType.PowerButton)
             {
-                UIPowerButtonView uIButtonView = new UIPowerButtonView(Model.ComponentList);
-                uIButtonView.EditModel(componentObj);
-                uIButtonView.ShowDialog();
+                UIPowerButtonView win = new UIPowerButtonView(Model.ComponentList);
+                win.EditModel(componentObj);
+                win.ShowDialog();
             }
-            else if (controlType.Type == Common.Models.UI.Commponent.UIComponentBaseModel.UIComponentType.WakeupButton)
+            else if (baseModel.Type == Common.Models.UI.Commponent.UIComponentBaseModel.UIComponentType.WakeupButton)
             {
-                UIWakeupButtonView uIButtonView = new UIWakeupButtonView(Model.ComponentList);
-                uIButtonView.EditModel(componentObj);
-                uIButtonView.ShowDialog();
+                UIWakeupButtonView win = new UIWakeupButtonView(Model.ComponentList);
+                win.EditModel(componentObj);
+                win.ShowDialog();
             }
-            else if (controlType.Type == Common.Models.UI.Commponent.UIComponentBaseModel.UIComponentType.WellcomeButton)
+            else if (baseModel.Type == Common.Models.UI.Commponent.UIComponentBaseModel.UIComponentType.WellcomeButton)
             {
-                UIWellcomeButtonView uIButtonView = new UIWellcomeButtonView(Model.ComponentList);
-                uIButtonView.EditModel(componentObj);
-                uIButtonView.ShowDialog();
+                UIWellcomeButtonView win = new UIWellcomeButtonView(Model.ComponentList);
+                win.EditModel(componentObj);
+                win.ShowDialog();
             }
-            else if (controlType.Type == Common.Models.UI.Commponent.UIComponentBaseModel.UIComponentType.VolumeButton)
+            else if (baseModel.Type == Common.Models.UI.Commponent.UIComponentBaseModel.UIComponentType.VolumeButton)
             {
-                UIVolumeButtonView uIButtonView = new UIVolumeButtonView(Model.ComponentList);
-                uIButtonView.EditModel(componentObj);
-                uIButtonView.ShowDialog();
+                UIVolumeButtonView win = new UIVolumeButtonView(Model.ComponentList);
+                win.EditModel(componentObj);
+                win.ShowDialog();
             }
-            else if (controlType.Type == Common.Models.UI.Commponent.UIComponentBaseModel.UIComponentType.UdpButton)
+            else if (baseModel.Type == Common.Models.UI.Commponent.UIComponentBaseModel.UIComponentType.UdpButton)
             {
-                UIUdpButtonView uIButtonView = new UIUdpButtonView(Model.ComponentList);
-                uIButtonView.EditModel(componentObj);
-                uIButtonView.ShowDialog();
+                UIUdpButtonView win = new UIUdpButtonView(Model.ComponentList);
+                win.EditModel(componentObj);
+                win.ShowDialog();
             }
 
         }

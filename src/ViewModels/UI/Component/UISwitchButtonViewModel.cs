@@ -46,13 +46,12 @@ namespace ZalvaTec.ViewModels.UI.Component
             }
             // FullName comes from the caller and is fixed at creation; EditModel replaces the
             // whole model, including FullName.
-            var model = new Common.Models.UI.Commponent.UIComponentSwitchButtonModel()
+            Model = new Common.Models.UI.Commponent.UIComponentSwitchButtonModel()
             {
                 Type = Common.Models.UI.Commponent.UIComponentBaseModel.UIComponentType.SwitchButton,
                 UUID = Guid.NewGuid().ToString(),
                 FullName = fullName
             };
-            Model = model;
         }
 
         public void EditModel(object componentObj)
