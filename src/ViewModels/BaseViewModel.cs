@@ -69,9 +69,9 @@ namespace ZalvaTec.ViewModels
                 var client = item as ClientModel;
 
                 // The note is stored as Base64 and must be decoded before it can be matched.
-                var bmName = Common.Helper.FromBase64(client.Memo);
+                var memo = Common.Helper.FromBase64(client.Memo);
 
-                return client.Type == Common.Models.Client.ClientModel.ClientType.Client && (client.IP.Contains(FilterText) || client.MacAddress.Contains(FilterText) || bmName.Contains(FilterText)); // 搜索IP、MAC地址和备注
+                return client.Type == Common.Models.Client.ClientModel.ClientType.Client && (client.IP.Contains(FilterText) || client.MacAddress.Contains(FilterText) || memo.Contains(FilterText)); // 搜索IP、MAC地址和备注
             };
         }
 

@@ -23,7 +23,7 @@ namespace ZalvaTec.Views
         /// Opens the plug-in folder in Explorer; if missing it is created instead, so a second
         /// click opens it.
         /// </summary>
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void OpenFolderButton_Click(object sender, RoutedEventArgs e)
         {
             if (Directory.Exists(Helper.ExPath))
             {
@@ -37,7 +37,7 @@ namespace ZalvaTec.Views
         /// <summary>
         /// Reloads every plug-in from the plug-in folder.
         /// </summary>
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void ReloadButton_Click(object sender, RoutedEventArgs e)
         {
             ExtensionManager.Instance.LoadAllPlugs();
         }

@@ -92,12 +92,12 @@ namespace ZalvaTec.ViewModels.Function
                 {
                     // A file outside the resources folder fails the prefix test above and leaves
                     // FilePath unchanged.
-                    string folderPath = op.FileName;
-                    if (!string.IsNullOrEmpty(folderPath))
+                    string filePath = op.FileName;
+                    if (!string.IsNullOrEmpty(filePath))
                     {
                         // Stores the path relative to the resources folder, e.g.
                         // "...\www\resources\a\b.mp3" becomes "\a\b.mp3", then Base64-encodes it.
-                        Model.FilePath = Common.Helper.ToBase64(folderPath.Replace(Helper.AppDataPath("ZalvaTec") + "\\www\\resources", ""));
+                        Model.FilePath = Common.Helper.ToBase64(filePath.Replace(Helper.AppDataPath("ZalvaTec") + "\\www\\resources", ""));
                     }
                 }
             }
@@ -139,7 +139,6 @@ namespace ZalvaTec.ViewModels.Function
 
         public override void View_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            var action = e.Action;
         }
 
         /// <summary>

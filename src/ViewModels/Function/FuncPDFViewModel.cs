@@ -81,12 +81,12 @@ namespace ZalvaTec.ViewModels.Function
                 // 处理结果
                 if (result == true && Path.GetDirectoryName(op.FileName).StartsWith(fp, StringComparison.OrdinalIgnoreCase))
                 {
-                    string folderPath = op.FileName;
-                    if (!string.IsNullOrEmpty(folderPath))
+                    string filePath = op.FileName;
+                    if (!string.IsNullOrEmpty(filePath))
                     {
                         // The resources prefix is removed so only the relative part,
                         // Base64-encoded, is saved.
-                        Model.FilePath = Common.Helper.ToBase64(folderPath.Replace(Helper.AppDataPath("ZalvaTec") + "\\www\\resources", ""));
+                        Model.FilePath = Common.Helper.ToBase64(filePath.Replace(Helper.AppDataPath("ZalvaTec") + "\\www\\resources", ""));
                     }
                 }
             }

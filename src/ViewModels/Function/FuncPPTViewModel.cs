@@ -76,12 +76,12 @@ namespace ZalvaTec.ViewModels.Function
                 // 处理结果
                 if (result == true && Path.GetDirectoryName(op.FileName).StartsWith(fp, StringComparison.OrdinalIgnoreCase))
                 {
-                    string folderPath = op.FileName;
-                    if (!string.IsNullOrEmpty(folderPath))
+                    string filePath = op.FileName;
+                    if (!string.IsNullOrEmpty(filePath))
                     {
                         // Example: "...\www\resources\show.ppsx" is saved as Base64 of
                         // "\show.ppsx".
-                        Model.FilePath = Common.Helper.ToBase64(folderPath.Replace(Helper.AppDataPath("ZalvaTec") + "\\www\\resources", ""));
+                        Model.FilePath = Common.Helper.ToBase64(filePath.Replace(Helper.AppDataPath("ZalvaTec") + "\\www\\resources", ""));
                     }
                 }
             }
@@ -143,7 +143,6 @@ namespace ZalvaTec.ViewModels.Function
 
         public override void View_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            var action = e.Action;
         }
 
         /// <summary>

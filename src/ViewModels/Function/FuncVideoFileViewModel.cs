@@ -266,10 +266,9 @@ namespace ZalvaTec.ViewModels.Function
                         // Files chosen outside the resources folder are skipped without a message.
                         if (Path.GetDirectoryName(file).StartsWith(resourcesdir, StringComparison.OrdinalIgnoreCase))
                         {
-                            string strPath = file;
-                            if (!string.IsNullOrEmpty(strPath))
+                            if (!string.IsNullOrEmpty(file))
                             {
-                                string convertedPath = strPath.Replace(Helper.AppDataPath("ZalvaTec") + @"\www\resources", "");
+                                string convertedPath = file.Replace(Helper.AppDataPath("ZalvaTec") + @"\www\resources", "");
 
                                 VideoManager.Instance.NewVideoFile(model.VideoList, convertedPath);
                             }
@@ -299,7 +298,7 @@ namespace ZalvaTec.ViewModels.Function
 
             foreach (ClientVideoGroupModel gm in ProjectManager.Instance.Project.VideoGroupList)
             {
-                VideoManager.Instance.SearchVideoModelUUID(curClientVideoModel.UUID, out ClientVideoGroupModel curcgm, out ClientVideoModel curcvm);
+                VideoManager.Instance.SearchVideoModelUUID(curClientVideoModel.UUID, out ClientVideoGroupModel curcgm, out _);
 
                 ContextMenuModel qm = new ContextMenuModel
                 {

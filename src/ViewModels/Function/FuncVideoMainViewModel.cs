@@ -227,7 +227,7 @@ namespace ZalvaTec.ViewModels.Function
             }
 
             // Control mode 0 needs a video and a play mode; the other modes skip the file checks.
-            if (controlModeIndex == 0)
+            if (controlModeIndex == (long)ControlMode.VideoPlay)
             {
                 if (Model.VideoPlay.VideoUUID == null)
                 {

@@ -3,6 +3,7 @@ using ZalvaTec.Models;
 using ZalvaTec.ViewModels.Function;
 using System.Windows;
 using System.Windows.Controls;
+using static Common.Models.Function.FunctionVideoModel;
 
 namespace ZalvaTec.Views.Function
 {
@@ -37,11 +38,11 @@ namespace ZalvaTec.Views.Function
 
             // Every group is hidden first so that only the ones for the current choice show.
             // Choice 3 or 4 shows forward/back, and choice 0 shows the new ID and mode options.
-            if (ControlCB.SelectedIndex == 3 || ControlCB.SelectedIndex == 4)
+            if (ControlCB.SelectedIndex == (int)ControlMode.FBPlay || ControlCB.SelectedIndex == (int)ControlMode.RFPlay)
             {
                 ForwardBackGB.Visibility = Visibility.Visible;
             }
-            else if(ControlCB.SelectedIndex == 0)
+            else if(ControlCB.SelectedIndex == (int)ControlMode.VideoPlay)
             {
                 VideoIdGB.Visibility = Visibility.Visible;
 

@@ -37,7 +37,7 @@ namespace ZalvaTec.Views.Function
         /// <summary>
         /// 整数输入0以上
         /// </summary>
-        private void TextBox_PreviewTextInput1(object sender, TextCompositionEventArgs e)
+        private void TextBox_PreviewTextInputNonNegative(object sender, TextCompositionEventArgs e)
         {
             // Same rule, but digits only, so no minus sign.
             Regex regex = new Regex(@"[^0-9]+");

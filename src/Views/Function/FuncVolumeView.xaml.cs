@@ -29,7 +29,7 @@ namespace ZalvaTec.Views.Function
         private void ControlCB_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // Choice 2 hides the volume group, and every other choice shows it.
-            VolumeGB.Visibility = ControlCB.SelectedIndex == 2 ? Visibility.Collapsed : Visibility.Visible;
+            VolumeGB.Visibility = ControlCB.SelectedIndex == (int)FunctionVolumeModel.VolumeType.Mute ? Visibility.Collapsed : Visibility.Visible;
         }
     }
 }

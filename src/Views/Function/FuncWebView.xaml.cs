@@ -29,7 +29,7 @@ namespace ZalvaTec.Views.Function
         {
             // The web and setting groups show together, only for choice 0, and are hidden for
             // every other choice.
-            WebGB.Visibility = SettingGB.Visibility = ControlCB.SelectedIndex == 0 ? Visibility.Visible : Visibility.Collapsed;
+            WebGB.Visibility = SettingGB.Visibility = ControlCB.SelectedIndex == (int)FunctionWebModel.ControlType.Open ? Visibility.Visible : Visibility.Collapsed;
         }
     }
 }
